@@ -218,6 +218,14 @@ namespace Cherry
         }
         public override void GetPinch(List<Pinch> Pinchs)
         {
+            Action<Pinch, Entity> op = (p, e) => ((Arc)e).MovePinch(p);
+            Pinchs.Add(new Pinch(this, center, 0, op));
+            Pinchs.Add(new Pinch(this, new Point2D(center.X + radius * Math.Cos(startAngle), center.Y + radius * Math.Sin(startAngle)), 1, op));
+            Pinchs.Add(new Pinch(this, new Point2D(center.X + radius * Math.Cos(endAngle), center.Y + radius * Math.Sin(endAngle)), 2, op));
+        }
+        public override Entity Copy()
+        {
+            return new Arc() { center = center, radius = radius, startAngle = startAngle, endAngle = endAngle, Color = Color };
         }
         /// <summary>
         /// Pinch IDs: 0 moves the centre, 1 sets the start angle and 2 sets the end angle from the

@@ -151,6 +151,12 @@ namespace Cherry
 		}
 
 		public override void GetPinch(List<Pinch> Pinchs){
+			Action<Pinch, Entity> op = (p, e) => ((Circle)e).MovePinch(p);
+			Pinchs.Add(new Pinch(this, center, 0, op));
+			Pinchs.Add(new Pinch(this, new Point2D(center.X - radius, center.Y), 1, op));
+			Pinchs.Add(new Pinch(this, new Point2D(center.X + radius, center.Y), 2, op));
+			Pinchs.Add(new Pinch(this, new Point2D(center.X, center.Y - radius), 3, op));
+			Pinchs.Add(new Pinch(this, new Point2D(center.X, center.Y + radius), 4, op));
 		}
 
 		void MovePinch(Pinch p){

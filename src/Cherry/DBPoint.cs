@@ -117,7 +117,7 @@ namespace Cherry
 					VGL.glBegin(VGL.GL_TRIANGLE_FAN);
 	
 				for (int i = 0; i <= cnt; ++i) {
-					VGL.glVertex2d(R*Math.Cos(v*i),R*Math.Sin(v*i));
+					VGL.glVertex2d(X+R*Math.Cos(v*i),Y+R*Math.Sin(v*i));
 				}
 				VGL.glEnd();
 			}else{
@@ -131,8 +131,8 @@ namespace Cherry
 						VGL.glVertex2d(x2,y2);
 						VGL.glVertex2d(x1,y1);
 					}
-					x1=R*Math.Cos(v*i); y1=R*Math.Sin(v*i);
-					x2=Rw*Math.Cos(v*i); y2=Rw*Math.Sin(v*i);
+					x1=X+R*Math.Cos(v*i); y1=Y+R*Math.Sin(v*i);
+					x2=X+Rw*Math.Cos(v*i); y2=Y+Rw*Math.Sin(v*i);
 					if(i > 0){
 						VGL.glVertex2d(x1,y1);
 						VGL.glVertex2d(x2,y2);
@@ -151,7 +151,7 @@ namespace Cherry
 				double w = SHX.GetWidth(txt, r, 1);
 				// This factor scales the text width so the string spans the square's side.
 				double p = r / w;
-				SHX.DrawText(txt, new Point2D(x, y, 0), r, p, 0, 0);
+				SHX.DrawText(txt, new Point2D(x, y, 0), r, 0, p);
 			}
 		}
 

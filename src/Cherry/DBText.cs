@@ -151,7 +151,7 @@ namespace Cherry
             // about the start point by cOblique. For example, Leng 10 and height 2 at (0,0) give
             // (0,0)-(10,2) before rotation. BoxPts receives the four rotated corners.
             Box = new Box2D(cPosition, cPosition + new Point2D(Leng, cHeight));
-            Box = Box.Rotation(cPosition, cOblique, out BoxPts);
+            Box = Box.Rotation(cPosition, cOblique, ref BoxPts);
         }
         public Line2D GetLine()//获取单行文本的基线端点
         {

@@ -65,9 +65,9 @@ namespace Cherry
                 {
                     Rectangular Box=(Rectangular)Doc.DrawEntity;
                     Box2D Box1 = Doc.DrawEntity.DBox();
-                    // A box dragged left to right passes true here, one dragged right to left
+                    // A box dragged right to left passes true here, one dragged left to right
                     // passes false.
-                    Doc.BoxSelect(Box1, Box.StartPoint.X < Box.EndPoint.X, false);
+                    Doc.BoxSelect(Box1, Box.isR, false);
                     Doc.DrawEntity = null;
                 }
             }
