@@ -356,7 +356,14 @@ namespace Cherry
         {
             Box2D box = PickBox(ModelPoint(x, y));
             List<Entity> es = Candidates(box, fnc);
-            return es.FirstOrDefault(e => e.Select(box)) ?? es.FirstOrDefault(e => e.GridPick(box));
+            return es.FirstOrDefault(e => e.Select(box)) ?? es.FirstOrDefault(e => Hit(e, box));
+        }
+        /// <summary>
+        /// 实体的 Select 对其整个范围都不成立时（没有自己的点选），以 GridPick 判断
+        /// </summary>
+        static bool Hit(Entity e, Box2D box)
+        {
+            return e.Select(box) || !e.Select(e.DBox()) && e.GridPick(box);
         }
         void Select(Entity e, bool pinch)
         {
@@ -374,7 +381,7 @@ namespace Cherry
             {
                 Box2D b = e.DBox();
                 bool inside = b.X1 >= box.X1 && b.X2 <= box.X2 && b.Y1 >= box.Y1 && b.Y2 <= box.Y2;
-                if (!e.isSelected && (inside || cross && (e.LBoxSelect(box) || e.GridPick(box))))
+                if (!e.isSelected && (inside || cross && (e.LBoxSelect(box) || Hit(e, box))))
                     Select(e, pinch);
             }
             DPaint();
