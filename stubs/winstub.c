@@ -59,8 +59,10 @@ int wglMakeCurrent(void *dc, void *rc)
 void SwapBuffers(void *dc)
 {
     Display *d = glXGetCurrentDisplay();
-    if (d && dc)
+    if (d && dc) {
         glXSwapBuffers(d, (GLXDrawable)dc);
+        XSync(d, False);
+    }
 }
 
 void *LoadLibrary(const char *name)

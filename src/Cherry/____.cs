@@ -256,6 +256,7 @@ namespace Cherry
         }
         public override void MouseMove(int x, int y)
         {
+            Doc.FindPoint();
             Doc.DPaint();
         }
     }
