@@ -31,7 +31,7 @@ namespace Bamboo
         }
         public static double Max(double a, double b)
         {
-            return Math.Max(a, b);
+            return EvmeFen.Max(a, b);
         }
         /// <summary>
         /// 圆周长
