@@ -235,6 +235,7 @@ namespace Cherry.Tests
             Near(20, 30, L.StartPoint);
             d.Undo();
             Near(10, 10, L.StartPoint);
+            Assert.Contains(d.Pinchs, p => p.X == 10 && p.Y == 10);   // the grip went back too
             d.Redo();
             Near(20, 30, L.StartPoint);
 

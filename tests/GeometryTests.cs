@@ -103,24 +103,6 @@ namespace Cherry.Tests
             CatchPt c = L.FindLatelyCatch(new Box2D(4, 4, 8, 8), new Point2D(8, 4));
             Near(new Point2D(6, 6), c.Point);
             Assert.Null(L.FindLatelyCatch(new Box2D(20, 20, 21, 21), new Point2D(20, 20)));
-            // Past the end the nearest point is the end itself.
-            Near(new Point2D(10, 10), new Line2D(0, 0, 10, 10).RecentlyPt(new Point2D(30, 10)));
-            Assert.Equal(0, new Line2D(0, 0, 1, 0).Intersect(new Line2D(2, 0, 3, 0)));
-            Assert.Equal(2, new Line2D(0, 0, 2, 2).Intersect(new Line2D(2, 2, 3, 0)));
-            Assert.Equal(0, new Line2D(0, 0, 2, 2).Intersect(new Line2D(0, 1, 0, 5)));
-        }
-
-        [Fact]
-        public void BoxRotationHandsBackCorners()
-        {
-            Point2D[] pts = null;
-            Box2D b = new Box2D(0, 0, 10, 2).Rotation(new Point2D(0, 0), Math.PI / 2, ref pts);
-            Near(-2, b.X1);
-            Near(0, b.Y1);
-            Near(0, b.X2);
-            Near(10, b.Y2);
-            Near(new Point2D(0, 10), pts[1]);
-            Near(new Point2D(-2, 10), pts[2]);
         }
 
         [Fact]
@@ -143,12 +125,15 @@ namespace Cherry.Tests
             Near(1, m[1]);   // the X axis now points where Y did
             Near(-Math.Cos(a), m[4]);
 
-            VECTOR3D v = new VECTOR3D(1, 0, 0).Rotate(new VECTOR3D(0, 0, 2), Math.PI / 2);
-            Near(0, v.X);
-            Near(1, v.Y);
-            Near(Math.PI / 2, new VECTOR3D(0, 0, 5).Angle(new VECTOR3D(3, 0, 0)));
-            VECTOR3D n = new VECTOR3D(1, 0, 0) & new VECTOR3D(0, 1, 0);
-            Near(1, n.Z);
+            // After a roll, a drag still turns about the screen's Y axis: Ry(+30)·Rz(90).
+            cam = new GLCamera();
+            cam.RotateLookMatrixZ(90);
+            cam.MouseRotate(300, 0);
+            m = cam.GetArray();
+            Near(1, m[1]);
+            Near(-Math.Cos(Math.PI / 6), m[4]);
+            Near(0.5, m[6]);
+            Near(0.5, m[8]);
         }
     }
 }

@@ -58,11 +58,19 @@ namespace Cherry.Tests
             glReadPixels(0, 0, d.ClientSize.Width, d.ClientSize.Height, GL_RGB, GL_UNSIGNED_BYTE, px);
             return px;
         }
+        bool Lit(int x, int y)
+        {
+            byte[] px = new byte[4];
+            glReadBuffer(GL_BACK);
+            glReadPixels(x, y, 1, 1, GL_RGB, GL_UNSIGNED_BYTE, px);
+            return px[0] == 255 && px[1] == 0;
+        }
 
         [Fact]
         public void DrawingPaintsItsEntities()
         {
             d.AddEntity(new DBLine(20, 100.5, 180, 100.5));
+            d.AddEntity(new DBPoint(100, 50, 20) { W = 5, Color = new Color3ub(255, 255, 255) });
             d.DPaint();
             // What the screen shows, read back from the X server.
             System.Drawing.Bitmap sc = new System.Drawing.Bitmap(d.ClientSize.Width, d.ClientSize.Height);
@@ -73,6 +81,11 @@ namespace Cherry.Tests
                 Assert.Equal(System.Drawing.Color.White.ToArgb(), sc.GetPixel(x, row).ToArgb());
             Assert.Equal(System.Drawing.Color.Black.ToArgb(), sc.GetPixel(100, row - 30).ToArgb());
             Assert.Equal(System.Drawing.Color.Black.ToArgb(), sc.GetPixel(10, row).ToArgb());
+            // The point's ring, 15 to 20 units about its own X,Y.
+            row = d.ClientSize.Height - 51;
+            Assert.Equal(System.Drawing.Color.White.ToArgb(), sc.GetPixel(83, row).ToArgb());
+            Assert.Equal(System.Drawing.Color.White.ToArgb(), sc.GetPixel(117, row).ToArgb());
+            Assert.Equal(System.Drawing.Color.Black.ToArgb(), sc.GetPixel(100, row).ToArgb());
         }
 
         [Fact]
@@ -89,8 +102,9 @@ namespace Cherry.Tests
                 () => UGL.DrawTorus(new Color3ub(255, 0, 0), 50, 10),
             };
             d.DPaint();
-            foreach (Action draw in draws)
+            for (int k = 0; k < draws.Length; k++)
             {
+                Action draw = draws[k];
                 VGL.glClear(VGL.GL_COLOR_BUFFER_BIT);
                 VGL.glColor3ub(255, 0, 0);
                 VGL.glPushMatrix();
@@ -101,6 +115,14 @@ namespace Cherry.Tests
                 byte[] px = BackPixels();
                 int red = Enumerable.Range(0, px.Length / 3).Count(i => px[i * 3] == 255 && px[i * 3 + 1] == 0);
                 Assert.True(red > 50, "red pixels: " + red);
+                if (k == 1)
+                {
+                    // The L's bend is rounded on the inside of its corner at (150, 50), not outside.
+                    Assert.True(Lit(147, 53));
+                    Assert.False(Lit(154, 46));
+                }
+                if (k == 2)
+                    Assert.True(Lit(138, 138));   // the stirrup's corner at (140, 140) is joined
             }
         }
 

@@ -9,22 +9,14 @@ namespace Autumn
     /// </summary>
     public class EFile
     {
-        Stream stream;
         BinaryReader reader;
         BinaryWriter writer;
         public EFile(Stream s)
         {
-            stream = s;
             if (s.CanRead)
                 reader = new BinaryReader(s, Encoding.UTF8, true);
             if (s.CanWrite)
                 writer = new BinaryWriter(s, Encoding.UTF8, true);
-        }
-        public void Close()
-        {
-            if (writer != null)
-                writer.Flush();
-            stream.Close();
         }
         public void WriteByte(byte v) { writer.Write(v); }
         public byte RedByte() { return reader.ReadByte(); }

@@ -34,11 +34,11 @@ namespace Bamboo
         public double C3R3 { get { return m[15]; } set { m[15] = value; } }
         public VECTOR3D VectorX
         {
-            get { return new VECTOR3D(m[0], m[1], m[2]); }
+            get { return new VECTOR3D(m[0], m[4], m[8]); }
         }
         public VECTOR3D VectorY
         {
-            get { return new VECTOR3D(m[4], m[5], m[6]); }
+            get { return new VECTOR3D(m[1], m[5], m[9]); }
         }
         /// <summary>
         /// 右乘一个平移，同 glTranslated

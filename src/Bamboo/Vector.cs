@@ -80,7 +80,7 @@ namespace Bamboo
         {
             VECTOR3D k = axis.Normal;
             double c = Math.Cos(angle), s = Math.Sin(angle);
-            return this * c + (k & this) * s + k * ((k * this) * (1 - c));
+            return this * c + (this & k) * s + k * ((k * this) * (1 - c));
         }
         public static VECTOR3D operator *(VECTOR3D v, double d)
         {

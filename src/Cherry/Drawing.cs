@@ -210,6 +210,7 @@ namespace Cherry
             undoing = true;
             Run(undoSteps, redoSteps, this);
             undoing = false;
+            GetPinchs();
             DPaint();
         }
         public void Redo()
@@ -219,6 +220,7 @@ namespace Cherry
             undoing = true;
             Run(redoSteps, undoSteps, this);
             undoing = false;
+            GetPinchs();
             DPaint();
         }
 
@@ -507,9 +509,7 @@ namespace Cherry
                 Record_Begin();
                 p.Change();
                 Record_End();
-                Pinchs.Clear();
-                foreach (Entity s in selections)
-                    s.GetPinch(Pinchs);
+                GetPinchs();
                 DPaint();
                 return true;
             }
@@ -519,6 +519,12 @@ namespace Cherry
             dragPinch.isSele = true;
             DPaint();
             return true;
+        }
+        void GetPinchs()
+        {
+            Pinchs.Clear();
+            foreach (Entity s in selections)
+                s.GetPinch(Pinchs);
         }
         protected override void OnMouseMove(MouseEventArgs e)
         {
@@ -554,7 +560,7 @@ namespace Cherry
             DrawEntity = null;
             if (t.Parent != this)
                 Controls.Add(t);
-            t.LostFocus += (s, a) => { Controls.Remove(t); t.Dispose(); DPaint(); };
+            t.Leave += (s, a) => { Controls.Remove(t); t.Dispose(); DPaint(); };
             t.Focus();
         }
         protected override void OnMouseWheel(MouseEventArgs e)

@@ -124,16 +124,12 @@ namespace OpenGLV
         public enum FLAGS : uint
         {
             PFD_DOUBLEBUFFER = 0x00000001,
-            PFD_STEREO = 0x00000002,
             PFD_DRAW_TO_WINDOW = 0x00000004,
-            PFD_DRAW_TO_BITMAP = 0x00000008,
-            PFD_SUPPORT_GDI = 0x00000010,
             PFD_SUPPORT_OPENGL = 0x00000020,
         }
         public enum PIXEL_TYPE : byte
         {
             RGBA = 0,
-            COLORINDEX = 1,
         }
         public ushort Size = 40;
         public ushort Version = 1;
