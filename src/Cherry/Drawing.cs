@@ -193,35 +193,31 @@ namespace Cherry
             record.Add(new Recovery_SetValue(e, name));
             Record_End();
         }
-        static List<Recovery> Run(List<List<Recovery>> from, List<List<Recovery>> to, Drawing dr)
+        /// <summary>
+        /// 取出 from 的最后一步，倒序执行，把它的反操作记入 to
+        /// </summary>
+        void Run(List<List<Recovery>> from, List<List<Recovery>> to)
         {
+            if (from.Count == 0)
+                return;
             List<Recovery> step = from[from.Count - 1];
             from.RemoveAt(from.Count - 1);
             List<Recovery> back = new List<Recovery>();
+            undoing = true;
             for (int i = step.Count - 1; i >= 0; i--)
-                back.Add(step[i].Operation(dr));
+                back.Add(step[i].Operation(this));
+            undoing = false;
             to.Add(back);
-            return back;
+            GetPinchs();
+            DPaint();
         }
         public void Undo()
         {
-            if (undoSteps.Count == 0)
-                return;
-            undoing = true;
-            Run(undoSteps, redoSteps, this);
-            undoing = false;
-            GetPinchs();
-            DPaint();
+            Run(undoSteps, redoSteps);
         }
         public void Redo()
         {
-            if (redoSteps.Count == 0)
-                return;
-            undoing = true;
-            Run(redoSteps, undoSteps, this);
-            undoing = false;
-            GetPinchs();
-            DPaint();
+            Run(redoSteps, undoSteps);
         }
 
         public List<Entity> Selections
@@ -592,7 +588,6 @@ namespace Cherry
             {
                 string s = input;
                 input = "";
-                ShowPrompt();
                 tool.InputEvent(s);
             }
             else if (e.KeyChar == '\b')
