@@ -155,6 +155,7 @@ namespace Cherry.Tests
                 new DBPoint(150, 150, 10),
                 new DBText("AB", new Point2D(250, 150), 20, 0),
                 new Dimlinear(new Point2D(3000, 3000), new Point2D(3100, 3000), 50),
+                new Dimlinear(new Point2D(3000, 2000), new Point2D(3100, 2000), 500),
             };
             foreach (Entity e in es)
                 d.AddEntity(e);
@@ -165,7 +166,9 @@ namespace Cherry.Tests
             Assert.Null(d.At(50, 120));         // below the arc's chord
             Assert.Same(es[4], d.At(150, 150));
             Assert.Same(es[5], d.At(255, 160));
+            Assert.True(es[5].Select(new Box2D(248, 155, 252, 158)) && es[5].LBoxSelect(new Box2D(248, 155, 252, 158)));
             Assert.Same(es[6], d.At(3050, 3050));
+            Assert.Same(es[7], d.At(3050, 2500));   // the dimension line, 500 off its points
             d.Click(0, 290);
             d.Click(399, 0);                    // a window round all but the dimension
             Assert.Equal(6, d.Selections.Count);

@@ -86,6 +86,29 @@ namespace Cherry.Tests
         }
 
         [Fact]
+        public void TextAlongALineIsRecordedAtItsCorner()
+        {
+            SHX.OpenFontFile(AppDomain.CurrentDomain.BaseDirectory);
+            ZAN.DataS = new List<byte[]>();
+            ZAN.WriteData = true;
+            try
+            {
+                SHX.DrawText("AB", new Point2D(0, 0), new Point2D(100, 0), 10, 2);
+                SHX.DrawText("AB", new Point2D(0, 0), new Point2D(100, -100), 10, 2);
+            }
+            finally
+            {
+                ZAN.WriteData = false;
+            }
+            // At 315° the text is not flipped: its corner lies off the line's middle as at 0°,
+            // turned by -45°.
+            double u = BitConverter.ToDouble(ZAN.DataS[0], 25) - 50, v = BitConverter.ToDouble(ZAN.DataS[0], 33);
+            double c = Math.Cos(-Math.PI / 4), s = Math.Sin(-Math.PI / 4);
+            Assert.Equal(50 + u * c - v * s, BitConverter.ToDouble(ZAN.DataS[1], 25), 6);
+            Assert.Equal(-50 + u * s + v * c, BitConverter.ToDouble(ZAN.DataS[1], 33), 6);
+        }
+
+        [Fact]
         public void PointLabelIsRecordedInsideItsRing()
         {
             SHX.OpenFontFile(AppDomain.CurrentDomain.BaseDirectory);

@@ -26,16 +26,16 @@ namespace Cherry.Tests
             Assert.Equal("(entmake '((0 . \"LINE\")(420 . 16711680)(8 . \"a\\\"b\")(10 11 22)(11 13 24)))\r", L.LispText(10, 20, ""));
             Assert.Equal("<Cherry.DBLine SP='1,2,0' EP='3,4,0' Color='255,0,0' Layer='a&quot;b'/>", L.ToString());
             Circle C = new Circle(new Point2D(5, 6), 7) { Layer = q };
-            Assert.Equal("(entmake '((0 . \"CIRCLE\")(100 . \"AcDbEntity\")(100 . \"AcDbCircle\")(420 . 16777215)(8 . \"a\"b\")(10 15 26 0)(40 . 7)))\r", C.LispText(10, 20, ""));
+            Assert.Equal("(entmake '((0 . \"CIRCLE\")(100 . \"AcDbEntity\")(100 . \"AcDbCircle\")(420 . 16777215)(8 . \"a\\\"b\")(10 15 26 0)(40 . 7)))\r", C.LispText(10, 20, ""));
             Assert.Equal("<Cherry.Circle C='5,6' R='7' Color='255,255,255' Layer='a&quot;b'/>", C.ToString());
             Arc A = new Arc() { Center = new Point2D(0, 0), Radius = 5, StartAngle = 1, EndAngle = 2, Layer = q };
             Assert.Equal("(entmake '((0 . \"ARC\")(100 . \"AcDbEntity\")(100 . \"AcDbCircle\")(420 . 0)(8 . \"a\\\"b\")(10 10 20 0)(40 . 5)(50 . 1)(51 . 2)))\r", A.LispText(10, 20, ""));
             Polyline P = new Polyline(0, 0, 10, 0) { Closed = true, Width = 2, Layer = q };
             Assert.Equal("(entmake '((0 . \"LWPOLYLINE\")(100 . \"AcDbEntity\")(100 . \"AcDbPolyline\")(420 . 16777215)(90 . 2)" +
-                "(10 10 20)(40 . 2)(41 . 2)\r(10 20 20)(40 . 2)(41 . 2)\r(70 . 1)(8 . \"a\"b\")))\r", P.LispText(10, 20, ""));
+                "(10 10 20)(40 . 2)(41 . 2)\r(10 20 20)(40 . 2)(41 . 2)\r(70 . 1)(8 . \"a\\\"b\")))\r", P.LispText(10, 20, ""));
             Assert.Equal("<Cherry.Polyline PS='0,0,10,0' W='2' CD='True' Color='255,255,255' Layer='a&quot;b'/>", P.ToString());
             DBText T = new DBText("T'1", new Point2D(1, 2), 3, 0) { Color = red, Layer = q };
-            Assert.Equal("(entmake '((0 . \"TEXT\")(420 . 16711680)(7 . \"EvmeFen\")(8 . \"a\\\"b\")(40 . 3)(41 . 0.6)(1 . \"T'1\")(50 . 0)(72 . 0)(73 . 0)(10 11 22 0)(11 11 22 0)))\r", T.LispText(10, 20, ""));
+            Assert.Equal("(entmake '((0 . \"TEXT\")(420 . 16711680)(7 . \"EvmeFen\")(8 . \"a\\\"b\")(40 . 3)(41 . 1)(1 . \"T'1\")(50 . 0)(72 . 0)(73 . 0)(10 11 22 0)(11 11 22 0)))\r", T.LispText(10, 20, ""));
             Assert.Equal("<Cherry.DBText S='T&apos;1' P='1,2' H='3' A='0' F='1' Color='255,0,0' Layer='a&quot;b'/>", T.ToString());
             Assert.Equal("", new DBText(" ", new Point2D(), 3, 0).LispText(0, 0, ""));
         }
@@ -80,6 +80,17 @@ namespace Cherry.Tests
                     }
             Assert.True(ink > 40);
             Assert.Equal(0, outside);
+            using (Graphics g = Graphics.FromImage(b))
+            {
+                g.Clear(Color.White);
+                Assert.Equal(18, SHX.GDIDrawText(g, Color.Black, "，", new PointF(10, 50), 27, 1, 0, 1), 6);
+            }
+            ink = 0;
+            for (int x = 14; x < 21; x++)
+                for (int y = 42; y < 50; y++)
+                    if (b.GetPixel(x, y).R < 128)
+                        ink++;
+            Assert.True(ink > 3);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Autumn;
 using OpenGLV;
 using Bamboo;
@@ -259,9 +260,9 @@ namespace Cherry
                 Lay = "(8 . \"" + Layer.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
             string c = ZAN.LispColor(Color);
             // The x and y offsets shift the centre only.
-            return string.Format(PointS, (center.X + x).ToString(),
-                (center.Y + y).ToString(), radius.ToString(),c, Lay,
-                startAngle.ToString(), endAngle.ToString());
+            return string.Format(PointS, (center.X + x).ToString(CultureInfo.InvariantCulture),
+                (center.Y + y).ToString(CultureInfo.InvariantCulture), radius.ToString(CultureInfo.InvariantCulture),c, Lay,
+                startAngle.ToString(CultureInfo.InvariantCulture), endAngle.ToString(CultureInfo.InvariantCulture));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Autumn;
@@ -207,11 +208,11 @@ namespace Cherry
 			string ly = "";
 			// Group 8 is written only for a non-empty layer.
 			if(Layer != null && Layer != ""){
-				ly = "(8 . \"" + Layer + "\")";
+				ly = "(8 . \"" + Layer.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
 			}
 			string c = ZAN.LispColor(Color);
 			// x and y offset the exported centre.
-			return string.Format(s, (center.X + x).ToString(), (center.Y  + y).ToString(), radius.ToString(),c,ly);
+			return string.Format(s, (center.X + x).ToString(CultureInfo.InvariantCulture), (center.Y  + y).ToString(CultureInfo.InvariantCulture), radius.ToString(CultureInfo.InvariantCulture),c,ly);
 		}
 	}//Circle
 }//n

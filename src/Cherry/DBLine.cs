@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Autumn;
 using OpenGLV;
 using Bamboo;
@@ -228,7 +229,7 @@ namespace Cherry
             if (Layer != "")
                 Lay = "(8 . \"" + (Layer ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
             string c = ZAN.LispColor(Color);
-            return string.Format(PointS, startPoint.X + x, startPoint.Y + y,
+            return string.Format(CultureInfo.InvariantCulture, PointS, startPoint.X + x, startPoint.Y + y,
                 endPoint.X + x, endPoint.Y + y, c, Lay);
         }
         public override Entity Copy()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Text;
 using Bamboo;
@@ -152,6 +153,7 @@ namespace Cherry
             // (0,0)-(10,2) before rotation. BoxPts receives the four rotated corners.
             Box = new Box2D(cPosition, cPosition + new Point2D(Leng, cHeight));
             Box = Box.Rotation(cPosition, cOblique, ref BoxPts);
+            PenS.Add(new double[] { BoxPts[0].X, BoxPts[0].Y, BoxPts[1].X, BoxPts[1].Y, BoxPts[2].X, BoxPts[2].Y, BoxPts[3].X, BoxPts[3].Y, BoxPts[0].X, BoxPts[0].Y });
         }
         public Line2D GetLine()//获取单行文本的基线端点
         {
@@ -236,8 +238,8 @@ namespace Cherry
 
         public override bool Select(Box2D e)
         {
-            // PenS is replaced with an empty list on every draw, so this returns false whenever no
-            // strokes were collected.
+            // PenS is rebuilt on every draw and holds the outline of the text's box, so this returns
+            // false only before the first draw.
             if (PenS == null) { return false; }
             if (PenS.Count == 0) { return false; }
             for (int i = 0; i < PenS.Count; i++)
@@ -336,13 +338,13 @@ namespace Cherry
         {
             // Empty or blank text, or a height of zero or less, produces no command at all.
             if(cTextString == null|| cTextString.Trim()==""||cHeight<=0)return "";
-            string inner = "(entmake '((0 . \"TEXT\"){5}(7 . \"EvmeFen\"){0}(40 . {4})(41 . 0.6)(1 . \"{1}\")(50 . {6})(72 . 0)(73 . 0)(10 {2} {3} 0)(11 {2} {3} 0)))\r";
+            string inner = "(entmake '((0 . \"TEXT\"){5}(7 . \"EvmeFen\"){0}(40 . {4})(41 . {7})(1 . \"{1}\")(50 . {6})(72 . 0)(73 . 0)(10 {2} {3} 0)(11 {2} {3} 0)))\r";
             string lyr = "";
             if (Layer != null && Layer != "") { lyr = "(8 . \"" + LispEscape(Layer) + "\")"; }
             string C = ZAN.LispColor(Color);
             // The offsets x and y shift the insertion point, and the same point fills both group
             // 10 and group 11.
-            return string.Format(inner, lyr, LispEscape(cTextString), (cPosition.X + x).ToString(), (cPosition.Y + y).ToString(),cHeight.ToString(),C, cOblique.ToString());
+            return string.Format(inner, lyr, LispEscape(cTextString), (cPosition.X + x).ToString(CultureInfo.InvariantCulture), (cPosition.Y + y).ToString(CultureInfo.InvariantCulture),cHeight.ToString(CultureInfo.InvariantCulture),C, cOblique.ToString(CultureInfo.InvariantCulture), ScaleFactor.ToString(CultureInfo.InvariantCulture));
         }
 
         private static string LispEscape(string s)

@@ -155,8 +155,8 @@ namespace Cherry
             }
         }
 		/// <summary>
-		/// The box is padded by the larger extent on every side, so a dimension line placed far
-		/// away still falls inside it.
+		/// The box is padded on every side by the larger extent, or by the offset of the dimension
+		/// line with its text (V6 + V5) where that is more, so the line and its text fall inside it.
 		/// </summary>
 		public override Box2D DBox()
 		{
@@ -164,7 +164,7 @@ namespace Cherry
             double miny = Math.Min(SP.Y, EP.Y);
             double maxx = Math.Max(SP.X, EP.X);
             double maxy = Math.Max(SP.Y, EP.Y);
-            double d = Math.Max(maxx - minx, maxy - miny);
+            double d = Math.Max(Math.Max(maxx - minx, maxy - miny), Math.Abs(len) + V6 + V5);
             return new Box2D(minx - d, miny - d, maxx + d, maxy + d);
 		}
 

@@ -81,7 +81,8 @@ namespace Cherry
                         y2 = -(BitConverter.ToDouble(bs, 25) - ViewBox.Y1);
                         // Lines from type 10 records are always drawn 1 unit wide, whatever type 4
                         // set.
-                        g.DrawLine(new System.Drawing.Pen(color, 1), (float)x1, (float)y1, (float)x2, (float)y2);
+                        using (System.Drawing.Pen p = new System.Drawing.Pen(color, 1))
+                            g.DrawLine(p, (float)x1, (float)y1, (float)x2, (float)y2);
                         break;
                     case 11:
                     case 21:
@@ -111,12 +112,14 @@ namespace Cherry
                                 // Type 11 draws an open polyline. Type 21 fills the closed area
                                 // that the same points outline.
                                 if (bs[0] == 11)
-                                    g.DrawLines(new System.Drawing.Pen(color, width), pts);
+                                    using (System.Drawing.Pen p = new System.Drawing.Pen(color, width))
+                                        g.DrawLines(p, pts);
                                 else
                                 {
                                     System.Drawing.Drawing2D.GraphicsPath gp = new GraphicsPath();
                                     gp.AddLines(pts);
-                                    g.FillPath(new System.Drawing.SolidBrush(color), gp);
+                                    using (System.Drawing.SolidBrush b = new System.Drawing.SolidBrush(color))
+                                        g.FillPath(b, gp);
                                     gp.Dispose();
                                 }
                             }
@@ -147,7 +150,8 @@ namespace Cherry
                             cx -= r0;
                             cy -= r0;
                             r0 = r0 * 2;
-                            g.DrawArc(new System.Drawing.Pen(color), new System.Drawing.RectangleF(cx, cy, r0, r0), 0, 360);
+                            using (System.Drawing.Pen p = new System.Drawing.Pen(color))
+                                g.DrawArc(p, new System.Drawing.RectangleF(cx, cy, r0, r0), 0, 360);
                         }
                         break;
                         

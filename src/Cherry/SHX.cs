@@ -75,6 +75,7 @@ namespace Cherry
             // stored in the index.
             byte[] u = new byte[fs.Length];
             fs.Read(u, 0, u.Length);
+            fs.Close();
             byte[] t = new byte[2];
             Array.Copy(u, 25, t, 0, 2);
             short sh = BitConverter.ToInt16(t, 0);//每个描述单元占用字节数
@@ -186,7 +187,6 @@ namespace Cherry
             if (angle > 275) //方向垂直底部在上
             {
                 angle -= 360;
-                NoD = true;
             }
             else if (angle > 95) //方向垂直底部在下
             {
@@ -870,6 +870,7 @@ namespace Cherry
             if (txt == 0)
                 return 0;
             byte[] cs = null;
+            double[] num = null;
             double Hz = 0;
             bool fullwidth = false;
             if (CharS1.ContainsKey(txt))
@@ -883,9 +884,16 @@ namespace Cherry
                 Hz = Hz2;
                 fullwidth = true;
             }
+            else if (txt == '。' || txt == '，')
+            {
+                // As in DrawChar, these two draw the NUM_2/NUM_1 polylines and advance 60 units.
+                num = txt == '。' ? NUM_2 : NUM_1;
+                cs = new byte[0];
+                Hz = Hz2;
+            }
             else
                 return 0;
-            if (cs.Length == 0)
+            if (cs.Length == 0 && num == null)
                 return 0;
 
             List<double> PS = new List<double>();
@@ -915,8 +923,16 @@ namespace Cherry
             {
                 // DrawLines needs at least two points, so a single-point stroke is dropped.
                 if (PtS.Count > 1)
-                    g.DrawLines(new System.Drawing.Pen(C, Pen_Width), PtS.ToArray());
+                    using (System.Drawing.Pen p = new System.Drawing.Pen(C, Pen_Width))
+                        g.DrawLines(p, PtS.ToArray());
             };
+            if (num != null)
+            {
+                m_draw = true;
+                for (int j = 0; j < num.Length; j += 2)
+                    Emit(num[j], num[j + 1]);
+                dis = 60;
+            }
             while (i < cs.Length - 1)
             {
                 byte b = cs[i];
@@ -1015,8 +1031,8 @@ namespace Cherry
             }
             dis *= Hz * Fz;
             ky *= Hz;
-            mx = dis * cos - ky * sin;
-            my = dis * sin + ky * cos;
+            mx = dis * cos + ky * sin;
+            my = dis * sin - ky * cos;
             iX = iX + mx;
             iY = iY + my;
             return dis;

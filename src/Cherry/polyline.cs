@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -509,16 +510,16 @@ namespace Cherry
 			if (Closed) cl = "(70 . 1)";
 			// Group 70 set to 1 marks the polyline closed and group 8 sets the layer; both are
 			// appended after the vertices.
-			if (Layer != null && Layer != "") cl += "(8 . \"" + Layer + "\")";
+			if (Layer != null && Layer != "") cl += "(8 . \"" + Layer.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
 
 			string c = ZAN.LispColor(Color);
 
 			string fts = "";
 			foreach(Point2D p in Coordinates)
 			{
-				// Every vertex is shifted by (x, y) and formatted with the current culture's
-				// ToString.
-				fts += string.Format(fpoint, (p.X + x).ToString(), (p.Y + y).ToString(), nWidth.ToString());
+				// Every vertex is shifted by (x, y) and formatted with the invariant culture, so the
+				// decimal separator is always a point.
+				fts += string.Format(fpoint, (p.X + x).ToString(CultureInfo.InvariantCulture), (p.Y + y).ToString(CultureInfo.InvariantCulture), nWidth.ToString(CultureInfo.InvariantCulture));
 			}
 
 			return string.Format(format, c, Count.ToString(), fts, cl);
