@@ -26,6 +26,7 @@ static Display *display(void)
 }
 
 void *GetDC(void *hwnd) { return hwnd; }
+int ReleaseDC(void *hwnd, void *dc) { return 1; }
 int ChoosePixelFormat(void *dc, void *pfd) { return 1; }
 int SetPixelFormat(void *dc, int format, void *pfd) { return 1; }
 int DescribePixelFormat(void *dc, int format, unsigned size, void *pfd) { return 1; }
@@ -56,6 +57,16 @@ int wglMakeCurrent(void *dc, void *rc)
     return glXMakeCurrent(dpy, (GLXDrawable)dc, (GLXContext)rc);
 }
 
+int wglDeleteContext(void *rc)
+{
+    if (!rc || !display())
+        return 0;
+    if (glXGetCurrentContext() == (GLXContext)rc)
+        glXMakeCurrent(dpy, None, NULL);
+    glXDestroyContext(dpy, (GLXContext)rc);
+    return 1;
+}
+
 void SwapBuffers(void *dc)
 {
     Display *d = glXGetCurrentDisplay();
@@ -74,7 +85,6 @@ void *LoadLibrary(const char *name)
 }
 
 void *GetProcAddress(void *handle, const char *name) { return dlsym(handle, name); }
-int GetLastError(void) { return 0; }
 
 /* The high bit is set while the key is down; only the Shift and Control keys are known. */
 short GetAsyncKeyState(int vk)

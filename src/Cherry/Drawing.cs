@@ -415,6 +415,12 @@ namespace Cherry
             lock (dirty)
                 dirty.UnionWith(entities);
         }
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            context.Dispose();
+            context = null;
+            base.OnHandleDestroyed(e);
+        }
         protected override void OnPaint(PaintEventArgs e)
         {
             DPaint();

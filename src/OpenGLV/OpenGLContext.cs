@@ -11,6 +11,7 @@ namespace OpenGLV
         IntPtr fdc;
         IntPtr frc;
         IntPtr hwnd;
+        Graphics graphics;
         PixelFormatDescriptor pfd;
 
         /// <summary>
@@ -43,6 +44,7 @@ namespace OpenGLV
         {
             VGL.LoadOpenGL();
             //DC
+            graphics = g;
             fdc = g.GetHdc();
 
             pfd = new PixelFormatDescriptor();
@@ -72,6 +74,13 @@ namespace OpenGLV
         }
 
         public void Dispose()
-        { }
+        {
+            // The rendering context goes first, then the device context it was made on.
+            VGL.wglDeleteContext(frc);
+            if (graphics != null)
+                graphics.ReleaseHdc(fdc);
+            else
+                Windows.ReleaseDC(hwnd, fdc);
+        }
     }
 }

@@ -42,6 +42,8 @@ namespace OpenGLV
         public static extern IntPtr wglCreateContext(IntPtr dc);
         [DllImport("opengl32")]
         public static extern bool wglMakeCurrent(IntPtr dc, IntPtr rc);
+        [DllImport("opengl32")]
+        public static extern bool wglDeleteContext(IntPtr rc);
 
         [DllImport("opengl32")]
         public static extern void glBegin(uint mode);
