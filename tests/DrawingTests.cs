@@ -131,7 +131,7 @@ namespace Cherry.Tests
             Assert.Equal(2, d.Selections.Count);
             Assert.Contains(across, d.Selections);
 
-            d.Tool = new TooLBoxSelect(e => e is Circle);
+            d.Tool = new ToolBoxSelect(e => e is Circle);
             Assert.Empty(d.Selections);
             d.Click(30, 10);
             Assert.Empty(d.Selections);

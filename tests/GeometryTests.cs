@@ -49,7 +49,7 @@ namespace Cherry.Tests
             List<List<EDGE>> net = new List<List<EDGE>>();
             for (int i = 0; i <= 4; i++)
                 net.Add(new List<EDGE>());
-            Class1.InitScanLineNewEdgeTable(net, py, 0, 4);
+            PolygonFill.InitScanLineNewEdgeTable(net, py, 0, 4);
             // Both rising edges start at y 0 and the falling one at y 2; the horizontal-free
             // triangle has no edge filed elsewhere.
             Assert.Equal(2, net[0].Count);
@@ -63,12 +63,12 @@ namespace Cherry.Tests
             Near(-2, net[2][0].dx);
 
             List<EDGE> aet = new List<EDGE> { new EDGE(5, -3, 3), new EDGE(1, 1, 1), new EDGE(2, 0, 3) };
-            Class1.UpdateAndResortAet(aet);
+            PolygonFill.UpdateAndResortAet(aet);
             Assert.Equal(new[] { 2.0, 2.0, 2.0 }, aet.ConvertAll(e => e.xi));
             Assert.Equal(new[] { 3, 1, 3 }, aet.ConvertAll(e => e.ymax)); // equal keys keep their order
-            Class1.UpdateAndResortAet(aet);
+            PolygonFill.UpdateAndResortAet(aet);
             Assert.Equal(new[] { -1.0, 2.0, 3.0 }, aet.ConvertAll(e => e.xi));
-            Class1.RemoveNonActiveEdgeFromAet(aet, 3);
+            PolygonFill.RemoveNonActiveEdgeFromAet(aet, 3);
             Assert.Single(aet);
             Assert.Equal(1, aet[0].ymax);
         }

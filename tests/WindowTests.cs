@@ -135,7 +135,7 @@ namespace Cherry.Tests
             SelectionSets ss = new SelectionSets(d) { TypeS = new[] { typeof(DBLine) } };
             Thread t = new Thread(() => ss.SelectOnScreen());
             t.Start();
-            Pump(() => d.Tool is Selection_TooLBoxSelect && d.ENDCOMM);
+            Pump(() => d.Tool is Selection_ToolBoxSelect && d.ENDCOMM);
             d.Click(199, 199);
             d.Click(0, 0);
             Assert.True(t.IsAlive);

@@ -28,7 +28,7 @@ namespace CherryDemo
             button("Line", () => dr.Tool = new ToolLine());
             button("Polyline", () => dr.Tool = new ToolLineS());
             button("Dimension", () => dr.Tool = new ToolDimlinear(true));
-            button("Select", () => dr.Tool = new TooLBoxSelect());
+            button("Select", () => dr.Tool = new ToolBoxSelect());
             button("Move", () => dr.Tool = new MoveTool());
             button("Undo", dr.Undo);
             button("Redo", dr.Redo);

@@ -22,7 +22,7 @@ namespace Cherry
         //从屏幕选择对象
         public void SelectOnScreen(string txt = "选择对象")
         {
-            Doc.Tool = new Selection_TooLBoxSelect(this, txt);
+            Doc.Tool = new Selection_ToolBoxSelect(this, txt);
             Doc.ENDCOMM = true;
             do
             {
@@ -144,11 +144,11 @@ namespace Cherry
     /// <summary>
     /// 从屏幕上选择对象
     /// </summary>
-    public class Selection_TooLBoxSelect : ToolBase
+    public class Selection_ToolBoxSelect : ToolBase
     {
         SelectionSets SelectionSets;
         string TEXT = "";
-        public Selection_TooLBoxSelect(SelectionSets sel, string txt)
+        public Selection_ToolBoxSelect(SelectionSets sel, string txt)
         {
             SelectionSets = sel;
             TEXT = txt;

@@ -43,7 +43,7 @@ namespace Cherry
 		}
 
 		/// <summary>
-		/// True when dragged right to left; TooLBoxSelect passes this to BoxSelect to choose the
+		/// True when dragged right to left; ToolBoxSelect passes this to BoxSelect to choose the
 		/// selection mode.
 		/// </summary>
 		public bool isR

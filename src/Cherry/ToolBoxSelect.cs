@@ -3,11 +3,11 @@ using Bamboo;
 
 namespace Cherry
 {
-	public class TooLBoxSelect : ToolBase
+	public class ToolBoxSelect : ToolBase
 	{
 		Func<Entity, bool> Fnc;
 
-		public TooLBoxSelect(Func<Entity, bool> fnc = null)
+		public ToolBoxSelect(Func<Entity, bool> fnc = null)
 		{
 			Fnc = fnc; 
 		}

@@ -23,7 +23,7 @@ namespace Cherry
 	}//EDGE
 
 	//多边形区域填充算法
-	public static class Class1{
+	public static class PolygonFill{
 		
 		//xi从小到大排序
 		public static int EdgeXiComparator(EDGE e1, EDGE e2){
@@ -86,5 +86,5 @@ namespace Cherry
             }//for
 		
 		}//InitScanLineNewEdgeTable
-	}//class Class1
+	}//class PolygonFill
 }//namespace
