@@ -34,11 +34,11 @@ namespace Cherry.Tests
             Entity[] read = { new DBLine(), new Circle(), new Arc(), new Polyline(), new DBText("", new Point2D(), 0, 0) };
             for (int i = 0; i < read.Length; i++)
             {
-                read[i].RedFile(f);
+                read[i].ReadFile(f);
                 Assert.Equal(written[i].ToString(), read[i].ToString());
             }
             GLCamera back = new GLCamera();
-            back.RedFile(f);
+            back.ReadFile(f);
             Assert.Equal(cam.GetArray(), back.GetArray());
             Assert.Equal(ms.Length, ms.Position);
         }

@@ -19,14 +19,14 @@ namespace Autumn
                 writer = new BinaryWriter(s, Encoding.UTF8, true);
         }
         public void WriteByte(byte v) { writer.Write(v); }
-        public byte RedByte() { return reader.ReadByte(); }
+        public byte ReadByte() { return reader.ReadByte(); }
         public void WriteDouble(double v) { writer.Write(v); }
-        public double RedDouble() { return reader.ReadDouble(); }
+        public double ReadDouble() { return reader.ReadDouble(); }
         public void WriteInt32(int v) { writer.Write(v); }
-        public int RedInt32() { return reader.ReadInt32(); }
+        public int ReadInt32() { return reader.ReadInt32(); }
         public void WriteBool(bool v) { writer.Write(v); }
-        public bool RedBool() { return reader.ReadBoolean(); }
+        public bool ReadBool() { return reader.ReadBoolean(); }
         public void WriteString(string v) { writer.Write(v ?? ""); }
-        public string RedString() { return reader.ReadString(); }
+        public string ReadString() { return reader.ReadString(); }
     }
 }

@@ -130,7 +130,7 @@ namespace Cherry
         }
         public override void WriteFile(EFile f)
         {
-            // The leading byte is skipped by RedFile; the write order here must match the read
+            // The leading byte is skipped by ReadFile; the write order here must match the read
             // order there.
             f.WriteByte((byte)1);
             base.WriteFile(f);
@@ -139,16 +139,16 @@ namespace Cherry
             f.WriteDouble(startAngle);
             f.WriteDouble(endAngle);
         }
-        public override void RedFile(EFile f)
+        public override void ReadFile(EFile f)
         {
-            f.RedByte();
-            base.RedFile(f);
+            f.ReadByte();
+            base.ReadFile(f);
             // Fields are assigned directly, bypassing setters, so nothing is recorded and angles
             // are not re-normalized.
-            center = ZAN.RedPoint2D(f);
-            radius = f.RedDouble();
-            startAngle = f.RedDouble();
-            endAngle = f.RedDouble();
+            center = ZAN.ReadPoint2D(f);
+            radius = f.ReadDouble();
+            startAngle = f.ReadDouble();
+            endAngle = f.ReadDouble();
         }
         /// <summary>
         /// Bounds the whole circle, not just the swept part.

@@ -103,7 +103,7 @@ namespace Cherry
 			return string.Format(s, center.ToString(), radius.ToString(), Data());
 		}
 		public override void WriteFile(EFile f){
-			// RedFile must read back in exactly this order: the leading byte, base data, centre,
+			// ReadFile must read back in exactly this order: the leading byte, base data, centre,
 			// then radius.
 			f.WriteByte((byte)1);
 			base.WriteFile(f);
@@ -111,11 +111,11 @@ namespace Cherry
 			f.WriteDouble(radius);
 		}
 
-		public override void RedFile (EFile f){
-			f.RedByte();
-			base.RedFile(f);
-			center = ZAN.RedPoint2D(f);
-			radius = f.RedDouble();
+		public override void ReadFile (EFile f){
+			f.ReadByte();
+			base.ReadFile(f);
+			center = ZAN.ReadPoint2D(f);
+			radius = f.ReadDouble();
 			
 		}
 		public override Box2D DBox(){

@@ -141,18 +141,18 @@ namespace Cherry
         }
         public override void WriteFile(EFile f)
         {
-            // The leading byte is read and discarded by RedFile; the two orders must match.
+            // The leading byte is read and discarded by ReadFile; the two orders must match.
             f.WriteByte((byte)1);
             base.WriteFile(f);
             ZAN.WritePoint3D(f, startPoint);
             ZAN.WritePoint3D(f, endPoint);
         }
-        public override void RedFile(EFile f)
+        public override void ReadFile(EFile f)
         {
-            f.RedByte();
-            base.RedFile(f);
-            startPoint = ZAN.RedPoint3D(f);
-            endPoint  = ZAN.RedPoint3D(f);
+            f.ReadByte();
+            base.ReadFile(f);
+            startPoint = ZAN.ReadPoint3D(f);
+            endPoint  = ZAN.ReadPoint3D(f);
         }
         public override Box2D DBox()
         {

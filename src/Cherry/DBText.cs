@@ -192,8 +192,8 @@ namespace Cherry
         }
         public override void WriteFile(Autumn.EFile f)
         {
-            // This leading byte is a format marker. RedFile reads it and discards it, and the
-            // field order below must match RedFile exactly.
+            // This leading byte is a format marker. ReadFile reads it and discards it, and the
+            // field order below must match ReadFile exactly.
             f.WriteByte(1);
             base.WriteFile(f);
             ZAN.WritePoint2D(f, cPosition);
@@ -203,17 +203,17 @@ namespace Cherry
             f.WriteDouble(cScaleFactor);
         }
 
-        public override void RedFile(Autumn.EFile f)
+        public override void ReadFile(Autumn.EFile f)
         {
             // Consumes the marker byte from WriteFile. The fields that follow are read in the same
             // order they were written.
-            f.RedByte();
-            base.RedFile(f);
-            cPosition = ZAN.RedPoint2D(f);
-            cTextString = f.RedString();
-            cHeight = f.RedDouble();
-            cOblique = f.RedDouble();
-            cScaleFactor = f.RedDouble();
+            f.ReadByte();
+            base.ReadFile(f);
+            cPosition = ZAN.ReadPoint2D(f);
+            cTextString = f.ReadString();
+            cHeight = f.ReadDouble();
+            cOblique = f.ReadDouble();
+            cScaleFactor = f.ReadDouble();
         }
         //---------------------------------------------------------------
         public override Box2D DBox()

@@ -123,19 +123,19 @@ namespace Cherry
                 ZAN.Xtxt(Layer));
         }
         /// <summary>
-        /// Field order here must match RedFile: colour first, then layer.
+        /// Field order here must match ReadFile: colour first, then layer.
         /// </summary>
         public virtual void WriteFile(EFile f)
         {
             ZAN.WriteColor3ub(f, Color);
             f.WriteString(Layer);
         }
-        public virtual void RedFile(EFile f)
+        public virtual void ReadFile(EFile f)
         {
             // Reading goes through the property setters, so with a Document attached each field is
             // recorded as a change.
-            Color = ZAN.RedColor3ub(f);
-            Layer = f.RedString();
+            Color = ZAN.ReadColor3ub(f);
+            Layer = f.ReadString();
         }
         public virtual Box2D DBox()
         {

@@ -173,7 +173,7 @@ namespace Cherry
 
 		/// <summary>
 		/// The layout is marker byte, base entity data, width, closed flag, point count, then
-		/// points; RedFile reads the same sequence.
+		/// points; ReadFile reads the same sequence.
 		/// </summary>
 		public override void WriteFile(Autumn.EFile f)
 		{
@@ -195,24 +195,24 @@ namespace Cherry
 			}
 		}
 
-		public override void RedFile(Autumn.EFile f)
+		public override void ReadFile(Autumn.EFile f)
 		{
-			f.RedByte();
-			base.RedFile(f);
+			f.ReadByte();
+			base.ReadFile(f);
 
 			// Width goes through the property so Created may run if a document is attached,
 			// whereas isClosed is set on the field directly.
-			Width = f.RedDouble();
+			Width = f.ReadDouble();
 
-			isClosed = f.RedBool();
+			isClosed = f.ReadBool();
 
-			int count = f.RedInt32();
+			int count = f.ReadInt32();
 
 			// Points are appended to the existing list, so reading into a polyline that already
 			// has points keeps them ahead of the loaded ones.
 			while (count > 0)
 			{
-				Coordinates.Add(ZAN.RedPoint2D(f));
+				Coordinates.Add(ZAN.ReadPoint2D(f));
 				count--;
 			}
 

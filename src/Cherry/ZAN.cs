@@ -113,18 +113,18 @@ namespace Cherry
             f.WriteByte(c.G);
             f.WriteByte(c.B);
         }
-        public static Color3ub RedColor3ub(EFile f)
+        public static Color3ub ReadColor3ub(EFile f)
         {
-            return new Color3ub(f.RedByte(), f.RedByte(), f.RedByte());
+            return new Color3ub(f.ReadByte(), f.ReadByte(), f.ReadByte());
         }
         public static void WritePoint2D(EFile f, Point2D p)
         {
             f.WriteDouble(p.X);
             f.WriteDouble(p.Y);
         }
-        public static Point2D RedPoint2D(EFile f)
+        public static Point2D ReadPoint2D(EFile f)
         {
-            return new Point2D(f.RedDouble(), f.RedDouble());
+            return new Point2D(f.ReadDouble(), f.ReadDouble());
         }
         public static void WritePoint3D(EFile f, Point3D p)
         {
@@ -132,9 +132,9 @@ namespace Cherry
             f.WriteDouble(p.Y);
             f.WriteDouble(p.Z);
         }
-        public static Point3D RedPoint3D(EFile f)
+        public static Point3D ReadPoint3D(EFile f)
         {
-            return new Point3D(f.RedDouble(), f.RedDouble(), f.RedDouble());
+            return new Point3D(f.ReadDouble(), f.ReadDouble(), f.ReadDouble());
         }
         /// <summary>
         /// 按 comparison 就地稳定排序

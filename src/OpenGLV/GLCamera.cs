@@ -85,7 +85,7 @@ namespace OpenGLV
 
 		/// <summary>
 		/// The leading byte is a format marker; the sixteen doubles follow column by column, C0R0
-		/// through C3R3, and RedFile must read them in the same order.
+		/// through C3R3, and ReadFile must read them in the same order.
 		/// </summary>
 		public void WriteFile(Autumn.EFile f)
 		{
@@ -108,26 +108,26 @@ namespace OpenGLV
 			f.WriteDouble(matrax.C3R3);
 		}
 
-		public void RedFile(Autumn.EFile f)
+		public void ReadFile(Autumn.EFile f)
 		{
 			// The marker byte is read and discarded without being checked.
-			f.RedByte();
-			matrax.C0R0 = f.RedDouble();
-			matrax.C0R1 = f.RedDouble();
-			matrax.C0R2 = f.RedDouble();
-			matrax.C0R3 = f.RedDouble();
-			matrax.C1R0 = f.RedDouble();
-			matrax.C1R1 = f.RedDouble();
-			matrax.C1R2 = f.RedDouble();
-			matrax.C1R3 = f.RedDouble();
-			matrax.C2R0 = f.RedDouble();
-			matrax.C2R1 = f.RedDouble();
-			matrax.C2R2 = f.RedDouble();
-			matrax.C2R3 = f.RedDouble();
-			matrax.C3R0 = f.RedDouble();
-			matrax.C3R1 = f.RedDouble();
-			matrax.C3R2 = f.RedDouble();
-			matrax.C3R3 = f.RedDouble();
+			f.ReadByte();
+			matrax.C0R0 = f.ReadDouble();
+			matrax.C0R1 = f.ReadDouble();
+			matrax.C0R2 = f.ReadDouble();
+			matrax.C0R3 = f.ReadDouble();
+			matrax.C1R0 = f.ReadDouble();
+			matrax.C1R1 = f.ReadDouble();
+			matrax.C1R2 = f.ReadDouble();
+			matrax.C1R3 = f.ReadDouble();
+			matrax.C2R0 = f.ReadDouble();
+			matrax.C2R1 = f.ReadDouble();
+			matrax.C2R2 = f.ReadDouble();
+			matrax.C2R3 = f.ReadDouble();
+			matrax.C3R0 = f.ReadDouble();
+			matrax.C3R1 = f.ReadDouble();
+			matrax.C3R2 = f.ReadDouble();
+			matrax.C3R3 = f.ReadDouble();
 		}
 	}
 
