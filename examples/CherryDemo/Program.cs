@@ -38,7 +38,7 @@ namespace CherryDemo
                 ss.SelectOnScreen("Select lines, right click to end");
                 SelectionPoint sp = new SelectionPoint(dr, null, "Pick a point");
                 sp.Selection();
-                dr.CoomString = ss.Count + " line(s), point " + (sp.isSele ? sp.pt.ToString() : "none");
+                dr.CommandString = ss.Count + " line(s), point " + (sp.isSele ? sp.pt.ToString() : "none");
             }) { IsBackground = true }.Start());
 
             Form f = new Form() { Text = "Cherry", Width = 800, Height = 600 };

@@ -30,7 +30,7 @@ namespace Cherry
         OpenGLContext context;
         Thread glThread;
         Label prompt = new Label() { Dock = DockStyle.Bottom, Height = 20 };
-        string coomString = IdlePrompt;
+        string commandString = IdlePrompt;
         string input = "";
         int cursorV;
         double OriginX, OriginY;
@@ -231,12 +231,12 @@ namespace Cherry
                 Pinchs.Clear();
             }
         }
-        public string CoomString
+        public string CommandString
         {
-            get { return coomString; }
+            get { return commandString; }
             set
             {
-                coomString = value;
+                commandString = value;
                 ShowPrompt();
             }
         }
@@ -245,7 +245,7 @@ namespace Cherry
             if (prompt.InvokeRequired)
                 prompt.BeginInvoke(new Action(ShowPrompt));
             else
-                prompt.Text = coomString + ": " + input;
+                prompt.Text = commandString + ": " + input;
         }
         public int CursorV
         {
@@ -279,7 +279,7 @@ namespace Cherry
                 }
                 DrawEntity = null;
                 CursorV = CursorType.DEFAULT;
-                CoomString = IdlePrompt;
+                CommandString = IdlePrompt;
                 ENDCOMM = false;
             }
         }

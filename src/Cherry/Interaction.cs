@@ -159,7 +159,7 @@ namespace Cherry
             Doc.Selections = null;
             Doc.DrawEntity = null;
             Doc.CursorV = 1;
-            Doc.CoomString = TEXT;
+            Doc.CommandString = TEXT;
         }
         public override void LMouseDown(int x, int y)
         {
@@ -215,7 +215,7 @@ namespace Cherry
         public void Selection()
         {
             Doc.Tool = new ToolSelePoint(this);
-            Doc.CoomString = Text;
+            Doc.CommandString = Text;
             Doc.SelectionPoint = SP;
             if (SP != null)
             {

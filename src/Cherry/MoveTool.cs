@@ -13,7 +13,7 @@ namespace Cherry
         {
             Doc.DrawEntity = null;
             Doc.CursorV = 1;
-            Doc.CoomString = "选择对象";
+            Doc.CommandString = "选择对象";
         }
         ///<summary>单击左鍵</summary>
         ///<param name="x">鼠标X坐标</param>
@@ -25,7 +25,7 @@ namespace Cherry
                 if (CF == 1)//指定基点
                 {
                     Point2D p1 = Doc.FindMousePoint;
-                    Doc.CoomString = "指定第二点";
+                    Doc.CommandString = "指定第二点";
                     Doc.DrawEntity = new DBLine(p1, p1);
                     Doc.SangPoint = new CatchPt(p1, "");
                     CF = 2;
@@ -46,7 +46,7 @@ namespace Cherry
                     Doc.DrawEntity = null;
                     CF = 0;
                     Doc.CursorV = 1;
-                    Doc.CoomString = "选择对象";
+                    Doc.CommandString = "选择对象";
                 }
             }
             else
@@ -77,7 +77,7 @@ namespace Cherry
             if (CF > 0)
             {
                 Doc.CursorV = 1;
-                Doc.CoomString = "选择对象";
+                Doc.CommandString = "选择对象";
                 Doc.DrawEntity = null;
                 CF = 0;
             }
@@ -92,7 +92,7 @@ namespace Cherry
                 }
                 // Otherwise it ends selection and asks for the base point.
                 Doc.CursorV = 2;
-                Doc.CoomString = "指定基点";
+                Doc.CommandString = "指定基点";
                 CF = 1;
             }
 
@@ -144,7 +144,7 @@ namespace Cherry
                 Doc.DrawEntity = null;
                 CF = 0;
                 Doc.CursorV = 1;
-                Doc.CoomString = "选择对象";
+                Doc.CommandString = "选择对象";
                 Doc.DPaint();
             }
 

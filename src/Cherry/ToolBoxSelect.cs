@@ -17,7 +17,7 @@ namespace Cherry
 			Doc.Selections = null;
 			Doc.DrawEntity = null;
 			Doc.CursorV = CursorType.POINT;
-			Doc.CoomString = "选择对象";
+			Doc.CommandString = "选择对象";
 		}
 
 		public override void LMouseDown(int x, int y)

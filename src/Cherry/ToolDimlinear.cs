@@ -19,7 +19,7 @@ namespace Cherry
 		{
 			Doc.Selections = null;
             Doc.DrawEntity = null;
-			Doc.CoomString="指定起点";
+			Doc.CommandString="指定起点";
 		}
 		public override void LMouseDown(int x,int y)
 		{
@@ -28,7 +28,7 @@ namespace Cherry
                 Point2D sp = Doc.FindMousePoint;
                 Doc.DrawEntity = new DBLine(sp,sp);
                 Doc.SangPoint = new CatchPt(sp, "");
-				Doc.CoomString="指定终点";
+				Doc.CommandString="指定终点";
 			}
 			else if(isTan)
 			{
@@ -43,7 +43,7 @@ namespace Cherry
 
 				Doc.DrawEntity=null;
                 isTan = false;
-				Doc.CoomString="指定起点";
+				Doc.CommandString="指定起点";
 			}
 			else
 			{
@@ -51,7 +51,7 @@ namespace Cherry
                 // The end point doubles as the initial position, so len starts at zero.
                 Doc.DrawEntity = new Dimlinear(py.StartPoint, py.EndPoint, py.EndPoint);
 				isTan=true;
-				Doc.CoomString="指定位置";
+				Doc.CommandString="指定位置";
 			}
 
 		}
@@ -63,7 +63,7 @@ namespace Cherry
             {
                 isTan = false;
                 Doc.DrawEntity = null;
-                Doc.CoomString = "指定起点";
+                Doc.CommandString = "指定起点";
             }
             else
             {

@@ -7,7 +7,7 @@ namespace Cherry
 		public override void Initialization()
 		{
 			Doc.DrawEntity = null;
-			Doc.CoomString = "指定起点";
+			Doc.CommandString = "指定起点";
 		}
 
 		public override void LMouseDown(int x, int y)
@@ -20,7 +20,7 @@ namespace Cherry
 				// click.
 				Doc.DrawEntity = new DBLine(pt, pt);
 				Doc.SangPoint = new CatchPt(pt, "");
-				Doc.CoomString = "指定终点";
+				Doc.CommandString = "指定终点";
 			}
 			else
 			{
@@ -49,7 +49,7 @@ namespace Cherry
 			if (Doc.DrawEntity != null)
 			{ 
 				Doc.DrawEntity = null;
-				Doc.CoomString = "指定起点";
+				Doc.CommandString = "指定起点";
 				return;
 			}
 

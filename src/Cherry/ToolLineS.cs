@@ -8,7 +8,7 @@ namespace Cherry
 		public override void Initialization()
 		{
 			Doc.DrawEntity = null;
-			Doc.CoomString = "指定起点";
+			Doc.CommandString = "指定起点";
 		}
 
 		public override void LMouseDown(int x, int y)
@@ -21,7 +21,7 @@ namespace Cherry
 				// vertex that MouseMove keeps moving to the cursor.
 				Doc.DrawEntity = new Polyline(Pt, Pt);
 				Doc.SangPoint = new CatchPt(Pt, "");
-				Doc.CoomString = "指定下一点";
+				Doc.CommandString = "指定下一点";
 			}
 			else
 			{
@@ -48,7 +48,7 @@ namespace Cherry
 				}
 
 				Doc.DrawEntity = null;
-				Doc.CoomString = "指定起点";
+				Doc.CommandString = "指定起点";
 			}
 			else
 			{ 
@@ -90,7 +90,7 @@ namespace Cherry
 				}
 
 				Doc.DrawEntity = null;
-				Doc.CoomString = "指定起点";
+				Doc.CommandString = "指定起点";
 			}
 
 			Doc.DPaint();
