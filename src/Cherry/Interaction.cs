@@ -158,7 +158,7 @@ namespace Cherry
             // Starts from an emptied selection.
             Doc.Selections = null;
             Doc.DrawEntity = null;
-            Doc.CursorV = 1;
+            Doc.CursorV = CursorType.POINT;
             Doc.CommandString = TEXT;
         }
         public override void LMouseDown(int x, int y)

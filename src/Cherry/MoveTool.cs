@@ -12,7 +12,7 @@ namespace Cherry
         public override void Initialization()
         {
             Doc.DrawEntity = null;
-            Doc.CursorV = 1;
+            Doc.CursorV = CursorType.POINT;
             Doc.CommandString = "选择对象";
         }
         ///<summary>单击左鍵</summary>
@@ -45,7 +45,7 @@ namespace Cherry
                     }
                     Doc.DrawEntity = null;
                     CF = 0;
-                    Doc.CursorV = 1;
+                    Doc.CursorV = CursorType.POINT;
                     Doc.CommandString = "选择对象";
                 }
             }
@@ -76,7 +76,7 @@ namespace Cherry
         {
             if (CF > 0)
             {
-                Doc.CursorV = 1;
+                Doc.CursorV = CursorType.POINT;
                 Doc.CommandString = "选择对象";
                 Doc.DrawEntity = null;
                 CF = 0;
@@ -91,7 +91,7 @@ namespace Cherry
                     return;
                 }
                 // Otherwise it ends selection and asks for the base point.
-                Doc.CursorV = 2;
+                Doc.CursorV = CursorType.CROSS;
                 Doc.CommandString = "指定基点";
                 CF = 1;
             }
@@ -143,7 +143,7 @@ namespace Cherry
                 }
                 Doc.DrawEntity = null;
                 CF = 0;
-                Doc.CursorV = 1;
+                Doc.CursorV = CursorType.POINT;
                 Doc.CommandString = "选择对象";
                 Doc.DPaint();
             }
