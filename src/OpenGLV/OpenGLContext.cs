@@ -29,10 +29,10 @@ namespace OpenGLV
             pfd.Flags = PixelFormatDescriptor.FLAGS.PFD_DRAW_TO_WINDOW |
                 PixelFormatDescriptor.FLAGS.PFD_SUPPORT_OPENGL | PixelFormatDescriptor.FLAGS.PFD_DOUBLEBUFFER;
             pfd.PixelType = PixelFormatDescriptor.PIXEL_TYPE.RGBA;
-            int pixelforamet = VGL.ChoosePixelFormat(fdc, pfd);
-            VGL.SetPixelFormat(fdc, pixelforamet, pfd);
+            int pixelFormat = VGL.ChoosePixelFormat(fdc, pfd);
+            VGL.SetPixelFormat(fdc, pixelFormat, pfd);
             // Fills pfd with what the chosen format really provides.
-            VGL.wglDescribePixelFormat(fdc, pixelforamet, (uint)pfd.Size, pfd);
+            VGL.wglDescribePixelFormat(fdc, pixelFormat, (uint)pfd.Size, pfd);
             //RC
             frc = VGL.wglCreateContext(fdc);
         }
@@ -51,9 +51,9 @@ namespace OpenGLV
             pfd.Flags = PixelFormatDescriptor.FLAGS.PFD_DRAW_TO_WINDOW |
                 PixelFormatDescriptor.FLAGS.PFD_SUPPORT_OPENGL | PixelFormatDescriptor.FLAGS.PFD_DOUBLEBUFFER;
             pfd.PixelType = PixelFormatDescriptor.PIXEL_TYPE.RGBA;
-            int pixelforamet = VGL.ChoosePixelFormat(fdc, pfd);
-            VGL.SetPixelFormat(fdc, pixelforamet, pfd);
-            VGL.wglDescribePixelFormat(fdc, pixelforamet, (uint)pfd.Size, pfd);
+            int pixelFormat = VGL.ChoosePixelFormat(fdc, pfd);
+            VGL.SetPixelFormat(fdc, pixelFormat, pfd);
+            VGL.wglDescribePixelFormat(fdc, pixelFormat, (uint)pfd.Size, pfd);
             //RC
             frc = VGL.wglCreateContext(fdc);
         }

@@ -10,7 +10,7 @@ namespace OpenGLV
     public static class Windows
     {
         [System.Runtime.InteropServices.DllImport("Kernel32", EntryPoint = "LoadLibrary", SetLastError = true)]
-        public static extern System.IntPtr LoadLibrary(string funcname);
+        public static extern System.IntPtr LoadLibrary(string fileName);
         [DllImport("User32", EntryPoint = "GetDC", SetLastError = true)]
         public static extern System.IntPtr GetDC(System.IntPtr hwnd);
         [DllImport("User32", EntryPoint = "ReleaseDC")]
