@@ -78,7 +78,7 @@ namespace Cherry
                 VGL.glLineStipple(3, 0xAAAA);
                 VGL.glEnable(VGL.GL_LINE_STIPPLE);
                 VGL.glEnable(VGL.GL_POLYGON_STIPPLE);
-                VGL.glPolygonStipple(ZAN.Image1);
+                VGL.glPolygonStipple(ZAN.SelectionStipple);
             }
             VGL.glCallList(DrawID);
             if (isSelected == true)

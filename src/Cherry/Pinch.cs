@@ -197,7 +197,7 @@ namespace Cherry
             return (mx <= R && my <= R);
         }
     }
-    public struct PinchData2
+    public struct PinchData
     {
 
         public Pinch Pinch;
@@ -207,7 +207,7 @@ namespace Cherry
         public double mY;
         public double sX;
         public double sY;
-        public PinchData2(Pinch p, double v1, double v2, double v3, double v4, double v5, double v6)
+        public PinchData(Pinch p, double v1, double v2, double v3, double v4, double v5, double v6)
         {
             Pinch = p;
             vX = v1;

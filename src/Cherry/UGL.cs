@@ -22,7 +22,7 @@ namespace Cherry
         /// <summary>
         /// 用于画柱体
         /// </summary>
-        static IntPtr NewQuadric = VGLU.gluNewQuadric();
+        static IntPtr Quadric = VGLU.gluNewQuadric();
         /// <summary>
         /// 画柱体，由开始坐标结束坐标，开始半径，结束半径，柱平面分割，柱高分割
         /// </summary>
@@ -48,7 +48,7 @@ namespace Cherry
             double A = ZhangLin.ToDu(V.Angle(Z));
             VGL.glTranslated(sp.X, sp.Y, sp.Z);
             VGL.glRotated(-A, N.X, N.Y, N.Z);
-            VGLU.gluCylinder(NewQuadric, sr, er, L, slices, stacks);
+            VGLU.gluCylinder(Quadric, sr, er, L, slices, stacks);
         }
         /// <summary>
         /// 绘制柱体

@@ -19,7 +19,7 @@ namespace Cherry
         /// <summary>
         /// 选中实体的 32×32 多边形点画图案
         /// </summary>
-        public static byte[] Image1 = Enumerable.Range(0, 128).Select(i => (byte)((i / 4) % 2 == 0 ? 0xAA : 0x55)).ToArray();
+        public static byte[] SelectionStipple = Enumerable.Range(0, 128).Select(i => (byte)((i / 4) % 2 == 0 ? 0xAA : 0x55)).ToArray();
 
         public static void DrawLine(double x1, double y1, double x2, double y2)
         {
