@@ -10,7 +10,7 @@ namespace Cherry
 	{
         private Point2D SP = null,EP=null;
         private int len = 0;
-        private int V1=100,V2=100,V3=4,V4=100,V5=200,V6=20;
+        private int Overshoot=100,Gap=100,V3=4,TickSize=100,TextHeight=200,TextOffset=20;
         private bool isY = false; 
         /// <summary>
         /// l is the offset of the dimension line. isy selects a vertical dimension, measured along
@@ -25,7 +25,7 @@ namespace Cherry
             Color = Color3ub.White;
         }
         /// <summary>
-        /// panyi sets the extension-line gap (V2). textsize sets the text height (V5).
+        /// panyi sets the extension-line Gap and textsize the TextHeight.
         /// </summary>
         public Dimlinear(Point2D sp, Point2D ep, int l, bool isy,int panyi,int textsize)
         {
@@ -33,8 +33,8 @@ namespace Cherry
             EP = ep;
             this.len = l;
             this.isY = isy;
-            this.V2 = panyi;
-            this.V5 = textsize;
+            this.Gap = panyi;
+            this.TextHeight = textsize;
             Color = Color3ub.White;
         }
         public Dimlinear(Point2D sp, Point2D ep, Point2D pt)
@@ -114,21 +114,21 @@ namespace Cherry
         }
         public void DrawDimlinear()
         {
-            double r = V4 * 0.5;
+            double r = TickSize * 0.5;
             // The arrow ticks are diagonal strokes. rx is about r·√2 (1.4142125).
             double rx = r * 1.4142125;
             int chax, chay, d;
             double x1, x2;
             if (isY)
             {
-                // The sign factors make the extension lines start V2 from the point and overshoot
-                // the dimension line by V1 on whichever side it lies.
+                // The sign factors make the extension lines start Gap from the point and overshoot
+                // the dimension line by Overshoot on whichever side it lies.
                 chax = len >= 0 ? 1 : -1;
-                ZAN.DrawLine(SP.X + V2 * chax, SP.Y, SP.X + len + V1 * chax, SP.Y);
+                ZAN.DrawLine(SP.X + Gap * chax, SP.Y, SP.X + len + Overshoot * chax, SP.Y);
                 chax = SP.X + len >= EP.X ? 1 : -1;
-                ZAN.DrawLine(EP.X + V2 * chax, EP.Y, SP.X + len + V1 * chax, EP.Y);
+                ZAN.DrawLine(EP.X + Gap * chax, EP.Y, SP.X + len + Overshoot * chax, EP.Y);
                 chay = SP.Y <= EP.Y ? 1 : -1;
-                ZAN.DrawLine(SP.X + len, SP.Y - V1 * chay, SP.X + len, EP.Y + V1 * chay);
+                ZAN.DrawLine(SP.X + len, SP.Y - Overshoot * chay, SP.X + len, EP.Y + Overshoot * chay);
                 ZAN.DrawLineS(Color, new double[] { SP.X + len - rx, SP.Y - rx, SP.X + len + rx, SP.Y + rx }, r, false);
                 ZAN.DrawLineS(Color, new double[] { SP.X + len - rx, EP.Y - rx, SP.X + len + rx, EP.Y + rx }, r, false);
                 // The shown value is the distance truncated to an integer. For example, 123.9
@@ -136,27 +136,28 @@ namespace Cherry
                 d = (int)Math.Abs(SP.Y - EP.Y);
                 x1 = Math.Min(EP.Y, SP.Y);
                 x2 = Math.Max(EP.Y, SP.Y);
-                SHX.DrawText(d.ToString(), new Point2D(SP.X + len, x1), new Point2D(SP.X + len, x2), V5, V6, 0.7);
+                SHX.DrawText(d.ToString(), new Point2D(SP.X + len, x1), new Point2D(SP.X + len, x2), TextHeight, TextOffset, 0.7);
             }
             else
             {
                 chay = len >= 0 ? 1 : -1;
-                ZAN.DrawLine(SP.X, SP.Y + V2 * chay, SP.X, SP.Y + len + V1 * chay);
+                ZAN.DrawLine(SP.X, SP.Y + Gap * chay, SP.X, SP.Y + len + Overshoot * chay);
                 chay = SP.Y + len >= EP.Y ? 1 : -1;
-                ZAN.DrawLine(EP.X, EP.Y + V2 * chay, EP.X, SP.Y + len + V1 * chay);
+                ZAN.DrawLine(EP.X, EP.Y + Gap * chay, EP.X, SP.Y + len + Overshoot * chay);
                 chax = SP.X <= EP.X ? 1 : -1;
-                ZAN.DrawLine(SP.X - V1 * chax, SP.Y + len, EP.X + V1 * chax, SP.Y + len);
+                ZAN.DrawLine(SP.X - Overshoot * chax, SP.Y + len, EP.X + Overshoot * chax, SP.Y + len);
                 ZAN.DrawLineS(Color, new double[] { SP.X - rx, SP.Y + len - rx, SP.X + rx, SP.Y + len + rx }, r, false);
                 ZAN.DrawLineS(Color, new double[] { EP.X - rx, SP.Y + len - rx, EP.X + rx, SP.Y + len + rx }, r, false);
                 d = (int)Math.Abs(SP.X - EP.X);
                 x1 = Math.Min(EP.X, SP.X);
                 x2 = Math.Max(EP.X, SP.X);
-                SHX.DrawText(d.ToString(), new Point2D(x1, SP.Y + len), new Point2D(x2, SP.Y + len), V5, V6, 0.7);
+                SHX.DrawText(d.ToString(), new Point2D(x1, SP.Y + len), new Point2D(x2, SP.Y + len), TextHeight, TextOffset, 0.7);
             }
         }
 		/// <summary>
 		/// The box is padded on every side by the larger extent, or by the offset of the dimension
-		/// line with its text (V6 + V5) where that is more, so the line and its text fall inside it.
+		/// line with its text (TextOffset + TextHeight) where that is more, so the line and its
+		/// text fall inside it.
 		/// </summary>
 		public override Box2D DBox()
 		{
@@ -164,7 +165,7 @@ namespace Cherry
             double miny = Math.Min(SP.Y, EP.Y);
             double maxx = Math.Max(SP.X, EP.X);
             double maxy = Math.Max(SP.Y, EP.Y);
-            double d = Math.Max(Math.Max(maxx - minx, maxy - miny), Math.Abs(len) + V6 + V5);
+            double d = Math.Max(Math.Max(maxx - minx, maxy - miny), Math.Abs(len) + TextOffset + TextHeight);
             return new Box2D(minx - d, miny - d, maxx + d, maxy + d);
 		}
 
