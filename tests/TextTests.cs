@@ -43,7 +43,7 @@ namespace Cherry.Tests
         [Fact]
         public void TextWidthsAndBoxes()
         {
-            Assert.True(SHX.CharS1.ContainsKey('A') && SHX.CharS1.ContainsKey('；'));
+            Assert.True(SHX.UniChars.ContainsKey('A') && SHX.UniChars.ContainsKey('；'));
             Assert.Equal(15.4, SHX.GetWidth("AB", 10, 1), 6);
             Assert.Equal(SHX.GetWidth("?", 10, 1), SHX.GetWidth("  ", 10, 1));
             Point3D pt = new Point3D(100, 50, 0);
@@ -109,7 +109,7 @@ namespace Cherry.Tests
             glyph.CopyTo(u, 53);
             File.WriteAllBytes(Path.Combine(dir, "gbcbig.shx"), u);
             SHX.OpenFontFile(dir);
-            Assert.Equal(glyph, SHX.CharS2['~']);
+            Assert.Equal(glyph, SHX.BigChars['~']);
             Assert.Equal(6, SHX.GetWidth("~", 10, 1), 6);
         }
 

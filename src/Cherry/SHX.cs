@@ -52,17 +52,17 @@ namespace Cherry
                 byte[] ba = new byte[s];
                 fs.Read(ba, 0, s);
                 // The first record for a code wins; later duplicates are ignored.
-                if (!CharS1.ContainsKey(c0))
-                    CharS1.Add(c0, ba);
+                if (!UniChars.ContainsKey(c0))
+                    UniChars.Add(c0, ba);
                 Osz -= s + 4;
             }
             fs.Close();
 
             // Full-width punctuation reuses the glyphs of ASCII symbols. This throws
             // KeyNotFoundException if the font lacks ';', '<' or '>'.
-            CharS1['；'] = CharS1[';'];
-            CharS1['（'] = CharS1['<'];
-            CharS1['）'] = CharS1['>'];
+            UniChars['；'] = UniChars[';'];
+            UniChars['（'] = UniChars['<'];
+            UniChars['）'] = UniChars['>'];
         }
         /// <summary>
         /// 打开gbcbig.shx文件
@@ -122,18 +122,18 @@ namespace Cherry
                             break;
                         byte[] bs2 = new byte[m];
                         Array.Copy(bs, j + 1, bs2, 0, m);
-                        if (CharS2.ContainsKey(CX[i].S))
+                        if (BigChars.ContainsKey(CX[i].S))
                             break;
-                        CharS2.Add(CX[i].S, bs2);
+                        BigChars.Add(CX[i].S, bs2);
                         break;
                     }
                 }
             }
 
             // These two are removed so DrawChar and GetWidthChar fall through to the built-in
-            // NUM_1/NUM_2 polylines with a 60-unit advance.
-            CharS2.Remove('，');
-            CharS2.Remove('。');
+            // COMMA/PERIOD polylines with a 60-unit advance.
+            BigChars.Remove('，');
+            BigChars.Remove('。');
         }
         struct SHXCHR
         {
@@ -150,17 +150,17 @@ namespace Cherry
         /// <summary>
         /// 存储Tssdeng字体文字
         /// </summary>
-        public static SortedList<char, byte[]> CharS1 = new SortedList<char, byte[]>();
+        public static SortedList<char, byte[]> UniChars = new SortedList<char, byte[]>();
         /// <summary>
         /// 存储gbcbig字体文字
         /// </summary>
-        public static SortedList<char, byte[]> CharS2 = new SortedList<char, byte[]>();
+        public static SortedList<char, byte[]> BigChars = new SortedList<char, byte[]>();
         /// <summary>
-        /// These are polyline vertices as (x, y) pairs in glyph units, drawn by DrawChar2 with a
-        /// 60-unit advance.
+        /// The full-width comma and period as polyline vertices, (x, y) pairs in glyph units, drawn
+        /// by DrawPunctuation with a 60-unit advance.
         /// </summary>
-        static double[] NUM_1 = new double[] { 18.4, 2.4, 24, 3.48, 29.8, 8, 32, 14, 32, 20.8, 31.4, 23.04, 29.84, 24.8, 27.56, 25.4, 25.2, 24.8, 23.6, 23.12, 22.8, 20.8, 23.52, 18.48, 25.2, 16.8, 27.56, 16.24, 29.84, 16.8, 31.44, 18.56 };
-        static double[] NUM_2 = new double[] { 12, 8.5, 14.34, 14.15, 20, 16.5, 25.65, 14.15, 28, 8.5, 25.65, 2.843, 20, 0.5, 14.34, 2.843, 12, 8.5 };
+        static double[] COMMA = new double[] { 18.4, 2.4, 24, 3.48, 29.8, 8, 32, 14, 32, 20.8, 31.4, 23.04, 29.84, 24.8, 27.56, 25.4, 25.2, 24.8, 23.6, 23.12, 22.8, 20.8, 23.52, 18.48, 25.2, 16.8, 27.56, 16.24, 29.84, 16.8, 31.44, 18.56 };
+        static double[] PERIOD = new double[] { 12, 8.5, 14.34, 14.15, 20, 16.5, 25.65, 14.15, 28, 8.5, 25.65, 2.843, 20, 0.5, 14.34, 2.843, 12, 8.5 };
         /// <summary>
         /// 绘制文字顺旋转
         /// </summary>
@@ -437,7 +437,7 @@ namespace Cherry
         /// </summary>
         /// <param name="num"></param>
         /// <param name="Lx"></param>
-        static void DrawChar2(double[] num, double Lx)
+        static void DrawPunctuation(double[] num, double Lx)
         {
             // num holds interleaved x, y values. Lx shifts the whole shape to the current pen
             // position.
@@ -458,26 +458,26 @@ namespace Cherry
                 return 0;
             byte[] cs = null;
             double Hz = 1;
-            if (CharS1.ContainsKey(txt))
+            if (UniChars.ContainsKey(txt))
             {
-                cs = CharS1[txt];
+                cs = UniChars[txt];
                 // Glyphs from the first font are scaled by 4 relative to the big font, so both
                 // land on about the same 100-unit em that D = H*0.01 maps to H.
                 Hz = 4;
             }
-            else if (CharS2.ContainsKey(txt))
+            else if (BigChars.ContainsKey(txt))
             {
-                cs = CharS2[txt];
+                cs = BigChars[txt];
             }
             else
             {
                 switch (txt)
                 {
                     case '。':
-                        DrawChar2(NUM_2, Lx);
+                        DrawPunctuation(PERIOD, Lx);
                         return 60;
                     case '，':
-                        DrawChar2(NUM_1, Lx);
+                        DrawPunctuation(COMMA, Lx);
                         return 60;
                     default: return 0;
                 }
@@ -614,14 +614,14 @@ namespace Cherry
                 return 0;
             byte[] cs = null;
             double Hz = 1;
-            if (CharS1.ContainsKey(txt))
+            if (UniChars.ContainsKey(txt))
             {
-                cs = CharS1[txt];
+                cs = UniChars[txt];
                 Hz = 4;
             }
-            else if (CharS2.ContainsKey(txt))
+            else if (BigChars.ContainsKey(txt))
             {
-                cs = CharS2[txt];
+                cs = BigChars[txt];
             }
             else
             {
@@ -737,9 +737,9 @@ namespace Cherry
                 // from the glyph data. Centring can differ from the drawn length that DrawText
                 // returns. For example, with H = 10, Fz = 1 and "AB", the width is 2*77*0.1 =
                 // 15.4.
-                if (CharS1.ContainsKey(c))
+                if (UniChars.ContainsKey(c))
                     Lx += 77;
-                else if (CharS2.ContainsKey(c))
+                else if (BigChars.ContainsKey(c))
                     Lx += 60;
                 else
                 {
@@ -873,21 +873,21 @@ namespace Cherry
             double[] num = null;
             double Hz = 0;
             bool fullwidth = false;
-            if (CharS1.ContainsKey(txt))
+            if (UniChars.ContainsKey(txt))
             {
-                cs = CharS1[txt];
+                cs = UniChars[txt];
                 Hz = Hz1;
             }
-            else if (CharS2.ContainsKey(txt))
+            else if (BigChars.ContainsKey(txt))
             {
-                cs = CharS2[txt];
+                cs = BigChars[txt];
                 Hz = Hz2;
                 fullwidth = true;
             }
             else if (txt == '。' || txt == '，')
             {
-                // As in DrawChar, these two draw the NUM_2/NUM_1 polylines and advance 60 units.
-                num = txt == '。' ? NUM_2 : NUM_1;
+                // As in DrawChar, these two draw the PERIOD/COMMA polylines and advance 60 units.
+                num = txt == '。' ? PERIOD : COMMA;
                 cs = new byte[0];
                 Hz = Hz2;
             }
