@@ -132,7 +132,7 @@ namespace Cherry
         {
             // The leading byte is skipped by ReadFile; the write order here must match the read
             // order there.
-            f.WriteByte((byte)1);
+            f.WriteByte(1);
             base.WriteFile(f);
             ZAN.WritePoint2D(f, center);
             f.WriteDouble(radius);

@@ -68,7 +68,7 @@ namespace Cherry
 				dt[0] = 13;
 				Array.Copy(BitConverter.GetBytes(Center.X), 0, dt, 1,8);
 				Array.Copy(BitConverter.GetBytes(Center.Y), 0, dt, 9,8);
-				Array.Copy(BitConverter.GetBytes((double)radius), 0, dt, 17,8);
+				Array.Copy(BitConverter.GetBytes(radius), 0, dt, 17,8);
 
 				ZAN.DataS.Add(dt);
 				return;
@@ -105,7 +105,7 @@ namespace Cherry
 		public override void WriteFile(EFile f){
 			// ReadFile must read back in exactly this order: the leading byte, base data, centre,
 			// then radius.
-			f.WriteByte((byte)1);
+			f.WriteByte(1);
 			base.WriteFile(f);
 			ZAN.WritePoint2D(f, center);
 			f.WriteDouble(radius);

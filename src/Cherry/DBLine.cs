@@ -20,19 +20,19 @@ namespace Cherry
             startPoint = sp;
             endPoint = ep;
             // New lines default to white.
-            Color = new Color3ub((byte)255, 255, 255);
+            Color = new Color3ub(255, 255, 255);
         }
         public DBLine()
         {
             startPoint = new Point3D();
             endPoint = new Point3D();
-            Color = new Color3ub((byte)255, 255, 255);
+            Color = new Color3ub(255, 255, 255);
         }
         public DBLine(double x1,double y1,double x2,double y2)
         {
             startPoint = new Point3D(x1, y1, 0);
             endPoint = new Point3D(x2, y2, 0);
-            Color = new Color3ub((byte)255, 255, 255);
+            Color = new Color3ub(255, 255, 255);
         }
         public Point3D MidPoint
         {
@@ -142,7 +142,7 @@ namespace Cherry
         public override void WriteFile(EFile f)
         {
             // The leading byte is read and discarded by ReadFile; the two orders must match.
-            f.WriteByte((byte)1);
+            f.WriteByte(1);
             base.WriteFile(f);
             ZAN.WritePoint3D(f, startPoint);
             ZAN.WritePoint3D(f, endPoint);

@@ -121,7 +121,7 @@ namespace Cherry
                 // direction.
                 double value = Math.Abs(e.CDbl());
                 DBLine line = (DBLine)Doc.DrawEntity;
-                VECTOR3D L1 = (VECTOR3D)(line.EndPoint - line.StartPoint);
+                VECTOR3D L1 = line.EndPoint - line.StartPoint;
                 // The typed distance goes along the axis the rubber line leans on most; a tie such
                 // as (2, 2) goes to Y. Its sign follows the drag, so a leftward line with input 5
                 // moves by (-5, 0).

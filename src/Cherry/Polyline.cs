@@ -177,7 +177,7 @@ namespace Cherry
 		/// </summary>
 		public override void WriteFile(Autumn.EFile f)
 		{
-			f.WriteByte((byte)1);
+			f.WriteByte(1);
 			base.WriteFile(f);
 
 			f.WriteDouble(Width);

@@ -102,7 +102,7 @@ namespace Cherry
                 t = new byte[2];
                 // Entry 0 is skipped, so it is never treated as a glyph.
                 if (i > 0)
-                    CX.Add(new SHXCHR(Cherry.SHX.Chr(c), a, b));//每一个表示一个汉字数据坐标
+                    CX.Add(new SHXCHR(Chr(c), a, b));//每一个表示一个汉字数据坐标
                 o += sh;
             }
 
@@ -531,8 +531,8 @@ namespace Cherry
                         break;
                     case 8:
                         i++;
-                        int x1 = (int)cs[i++];
-                        int y1 = (int)cs[i++]; ;
+                        int x1 = cs[i++];
+                        int y1 = cs[i++];
                         // Offset bytes are signed 8-bit values stored unsigned. For example, 0xF6
                         // (246) becomes -10.
                         if (x1 > 127) x1 -= 256;
@@ -549,8 +549,8 @@ namespace Cherry
                         break;
                     case 9:
                         i++;
-                        int x2 = (int)cs[i++];
-                        int y2 = (int)cs[i++];
+                        int x2 = cs[i++];
+                        int y2 = cs[i++];
                         // A (0,0) pair ends the offset list. Each pair is read before the test, so
                         // the loop consumes the terminator too.
                         while (x2 != 0 || y2 != 0)
@@ -566,8 +566,8 @@ namespace Cherry
                             }
                             else
                                 pen = false;
-                            x2 = (int)cs[i++];
-                            y2 = (int)cs[i++];
+                            x2 = cs[i++];
+                            y2 = cs[i++];
                         }
                         break;
                     case 14:
@@ -662,7 +662,7 @@ namespace Cherry
                         break;
                     case 8:
                         i++;
-                        int x1 = (int)cs[i++];
+                        int x1 = cs[i++];
                         // This skips the Y byte. Only horizontal advance matters for width, but
                         // the index must still move three bytes, matching DrawChar.
                         i++;
@@ -677,7 +677,7 @@ namespace Cherry
                         break;
                     case 9:
                         i++;
-                        int x2 = (int)cs[i++];
+                        int x2 = cs[i++];
                         i++;
                         // This loop stops when both bytes of a pair are zero, but it reads the Y
                         // byte in place and never adds it. It must advance the index exactly as
@@ -692,7 +692,7 @@ namespace Cherry
                             }
                             else
                                 pen = false;
-                            x2 = (int)cs[i++];
+                            x2 = cs[i++];
                         }
                         break;
                     case 14:
@@ -766,7 +766,7 @@ namespace Cherry
             // A vector byte holds the length in its high nibble and one of 16 directions in its
             // low nibble. For example, 0x34 gives length 3 in direction 4, which is (0, 3).
             byte DIR = (byte)(Cmd & 0x0F);
-            int LEN = (int)(Cmd & 0xFF);
+            int LEN = Cmd & 0xFF;
             LEN >>= 4;
             double X = 0;
             double Y = 0;
@@ -964,8 +964,8 @@ namespace Cherry
                         break;
                     case 8:
                         i++;
-                        int x1 = (int)cs[i++];
-                        int y1 = (int)cs[i++]; ;
+                        int x1 = cs[i++];
+                        int y1 = cs[i++];
                         if (x1 > 127) x1 -= 256;
                         if (y1 > 127) y1 -= 256;
                         if (!pen)
@@ -979,8 +979,8 @@ namespace Cherry
                         break;
                     case 9:
                         i++;
-                        int x2 = (int)cs[i++];
-                        int y2 = (int)cs[i++];
+                        int x2 = cs[i++];
+                        int y2 = cs[i++];
                         while (x2 != 0 || y2 != 0)
                         {
                             if (x2 > 127) x2 -= 256;
@@ -993,8 +993,8 @@ namespace Cherry
                             }
                             else
                                 pen = false;
-                            x2 = (int)cs[i++];
-                            y2 = (int)cs[i++];
+                            x2 = cs[i++];
+                            y2 = cs[i++];
                         }
                         break;
                     case 14:

@@ -89,7 +89,7 @@ namespace OpenGLV
 		/// </summary>
 		public void WriteFile(Autumn.EFile f)
 		{
-			f.WriteByte((byte)1);
+			f.WriteByte(1);
 			f.WriteDouble(matrax.C0R0);
 			f.WriteDouble(matrax.C0R1);
 			f.WriteDouble(matrax.C0R2);
