@@ -108,7 +108,7 @@ namespace Cherry
 
             for (int i = 0; i < CX.Count; i++)
             {
-                int r = CX[i].A, s = CX[i].B;
+                int r = CX[i].Length, s = CX[i].Offset;
                 byte[] bs = new byte[r];
                 Array.Copy(u, s, bs, 0, r);//取得字符数据
                 for (int j = 0; j < bs.Length; j++)
@@ -122,9 +122,9 @@ namespace Cherry
                             break;
                         byte[] bs2 = new byte[m];
                         Array.Copy(bs, j + 1, bs2, 0, m);
-                        if (BigChars.ContainsKey(CX[i].S))
+                        if (BigChars.ContainsKey(CX[i].Code))
                             break;
-                        BigChars.Add(CX[i].S, bs2);
+                        BigChars.Add(CX[i].Code, bs2);
                         break;
                     }
                 }
@@ -137,14 +137,14 @@ namespace Cherry
         }
         struct SHXCHR
         {
-            public char S;
-            public short A;
-            public int B;
-            public SHXCHR(char a, short b, int c)
+            public char Code;
+            public short Length;
+            public int Offset;
+            public SHXCHR(char code, short length, int offset)
             {
-                S = a;
-                A = b;
-                B = c;
+                Code = code;
+                Length = length;
+                Offset = offset;
             }
         }
         /// <summary>
