@@ -47,13 +47,12 @@ namespace Cherry
 
 		public override Entity Copy()
 		{
-			Entity e = new Polyline(Coordinates.ToArray());
-			Polyline p = e as Polyline;
+			Polyline p = new Polyline(Coordinates.ToArray());
 			p.isClosed = isClosed;
 			p.nWidth = nWidth;
 			p.Color = Color;
 			p.Layer = Layer;
-			return e;
+			return p;
 		}
 
 		public int Count { 
@@ -291,9 +290,7 @@ namespace Cherry
 			{
 				if (e.Intersection(this[i]))
 				{
-					CatchEndPoint cpt = new CatchEndPoint(this[i]);
-
-					return cpt;
+					return new CatchEndPoint(this[i]);
 				}
 			}
 
@@ -308,9 +305,7 @@ namespace Cherry
 
 				if (e.Intersection(new Point2D(rx, ry, 0)))
 				{
-					CatchMidpoint cpt = new CatchMidpoint(rx, ry);
-
-					return cpt;
+					return new CatchMidpoint(rx, ry);
 				}
 
 			}
@@ -329,11 +324,7 @@ namespace Cherry
 
 				if (e.Intersection(L))
 				{
-					Point2D kp = L.RecentlyPt(p);
-
-					CatchLatelyPoint cpt = new CatchLatelyPoint(kp);
-
-					return cpt;
+					return new CatchLatelyPoint(L.RecentlyPt(p));
 				}
 			}
 

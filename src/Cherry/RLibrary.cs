@@ -86,9 +86,7 @@ namespace Cherry
 			Point2D p1 = L11.IntersectPt(L21);
 			Point2D p2 = L12.IntersectPt(L22);
 
-			Line2D L = new Line2D(p1, p2);
-
-			return L;
+			return new Line2D(p1, p2);
 
 		}
 
