@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Bamboo;
-using mdPoint = System.Windows.Forms.MouseEventArgs;
 namespace Cherry
 {
     public enum PromptStatus
