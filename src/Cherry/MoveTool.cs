@@ -7,7 +7,7 @@ namespace Cherry
     public class MoveTool :ToolBase
     {
         ///<summary>当前状态0:没执行,1~2等待输入</summary>
-        int CF;
+        int Step;
         ///<summary>初始化命令</summary>
         public override void Initialization()
         {
@@ -20,15 +20,15 @@ namespace Cherry
         ///<param name="y">鼠标Y坐标</param>
         public override void LMouseDown(int x, int y)
         {
-            if (CF > 0)//CF=0,没有执行
+            if (Step > 0)//Step=0,没有执行
             {
-                if (CF == 1)//指定基点
+                if (Step == 1)//指定基点
                 {
                     Point2D p1 = Doc.FindMousePoint;
                     Doc.CommandString = "指定第二点";
                     Doc.DrawEntity = new DBLine(p1, p1);
                     Doc.SangPoint = new CatchPt(p1, "");
-                    CF = 2;
+                    Step = 2;
                 }
                 else
                 {
@@ -44,7 +44,7 @@ namespace Cherry
                         MoveEntity(p2.X, p2.Y);
                     }
                     Doc.DrawEntity = null;
-                    CF = 0;
+                    Step = 0;
                     Doc.CursorV = CursorType.POINT;
                     Doc.CommandString = "选择对象";
                 }
@@ -74,12 +74,12 @@ namespace Cherry
         }
         public override void RMouseDown(int x, int y)
         {
-            if (CF > 0)
+            if (Step > 0)
             {
                 Doc.CursorV = CursorType.POINT;
                 Doc.CommandString = "选择对象";
                 Doc.DrawEntity = null;
-                CF = 0;
+                Step = 0;
             }
             else//如果没有选择对象则退出
             {
@@ -93,7 +93,7 @@ namespace Cherry
                 // Otherwise it ends selection and asks for the base point.
                 Doc.CursorV = CursorType.CROSS;
                 Doc.CommandString = "指定基点";
-                CF = 1;
+                Step = 1;
             }
 
         }
@@ -108,7 +108,7 @@ namespace Cherry
                 (Doc.DrawEntity as DBLine).EndPoint = Doc.MousePoint;
             }
             // Point snapping runs only after selection has ended.
-            if(CF>0)
+            if(Step>0)
                 Doc.FindPoint();
             Doc.DPaint();
         }
@@ -142,7 +142,7 @@ namespace Cherry
                     MoveEntity(0, value);
                 }
                 Doc.DrawEntity = null;
-                CF = 0;
+                Step = 0;
                 Doc.CursorV = CursorType.POINT;
                 Doc.CommandString = "选择对象";
                 Doc.DPaint();

@@ -56,31 +56,31 @@ namespace Cherry
 		 public static void InitScanLineNewEdgeTable(List<List<EDGE>> slNet, List<Point2D> py, int ymin, int ymax){
            EDGE  edge;
            for(int i = 0; i < py.Count; ++i) {
-               Point2D pont1 = py[i],pont2 = py[(i+1)%py.Count],
-                         pont3 = py[(i-1+py.Count)%py.Count],pont4 = py[(i+2)%py.Count];
+               Point2D point1 = py[i],point2 = py[(i+1)%py.Count],
+                         point3 = py[(i-1+py.Count)%py.Count],point4 = py[(i+2)%py.Count];
                 // Horizontal edges are skipped because the scan lines along them are filled by the
                 // adjacent edges.
-                if(pont2.Y != pont1.Y) {
+                if(point2.Y != point1.Y) {
                     // dx is the change in x per unit of y, so (0,0)-(4,2) gives 2.
-                    edge.dx = (pont2.X - pont1.X)/(pont2.Y - pont1.Y);
-                    if(pont2.Y > pont1.Y){
-                        edge.xi = pont1.X;
+                    edge.dx = (point2.X - point1.X)/(point2.Y - point1.Y);
+                    if(point2.Y > point1.Y){
+                        edge.xi = point1.X;
                         // When the next edge keeps rising, the top is lowered by 1 so the shared
                         // vertex is counted once.
-                        if (pont4.Y >= pont2.Y)
-                            edge.ymax = (int)pont2.Y - 1;
+                        if (point4.Y >= point2.Y)
+                            edge.ymax = (int)point2.Y - 1;
                         else
-                            edge.ymax = (int)pont2.Y;
+                            edge.ymax = (int)point2.Y;
                         // The edge is filed under its lower y minus ymin, so slNet needs a list
                         // for every y from ymin upward.
-                        slNet[(int)pont1.Y - ymin].Insert(0, edge);
+                        slNet[(int)point1.Y - ymin].Insert(0, edge);
                     }else {
-                        edge.xi = pont2.X;
-                        if (pont3.Y >= pont1.Y)
-                            edge.ymax = (int)pont1.Y - 1;
+                        edge.xi = point2.X;
+                        if (point3.Y >= point1.Y)
+                            edge.ymax = (int)point1.Y - 1;
                         else
-                            edge.ymax = (int)pont1.Y;
-                        slNet[(int)pont2.Y - ymin].Insert(0, edge);
+                            edge.ymax = (int)point1.Y;
+                        slNet[(int)point2.Y - ymin].Insert(0, edge);
                     }
                 }
             }//for
