@@ -285,7 +285,7 @@ namespace Cherry.Tests
             d.FindPoint();
             Near(80.0 / 3, 80.0 / 3, d.FindMousePoint);
             d.Move(70, 72);
-            Assert.IsType<CatchLatelyPoint>(d.FindPoint());
+            Assert.IsType<CatchNearestPoint>(d.FindPoint());
             Near(71, 71, d.FindMousePoint);
             d.Move(70, 84);
             Assert.Null(d.FindPoint());

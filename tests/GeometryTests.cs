@@ -88,9 +88,9 @@ namespace Cherry.Tests
             Polyline s = new Polyline(0, 0, 5, 0, 10, 0);
             Near(new Point2D(5, 1), s.Offset(1)[1]);
 
-            Assert.True(r.isAbove(new Point2D(5, 5)));
-            Assert.False(r.isAbove(new Point2D(15, 5)));
-            Assert.False(r.isAbove(new Point2D(-3, 5)));
+            Assert.True(r.isInside(new Point2D(5, 5)));
+            Assert.False(r.isInside(new Point2D(15, 5)));
+            Assert.False(r.isInside(new Point2D(-3, 5)));
         }
 
         [Fact]
@@ -100,9 +100,9 @@ namespace Cherry.Tests
             Assert.True(L.GridPick(new Box2D(10, 10, 12, 12)));   // touching the end
             Assert.True(L.GridPick(new Box2D(4, 6, 6, 8)));       // crossing, no end inside
             Assert.False(L.GridPick(new Box2D(6, 0, 8, 3)));
-            CatchPt c = L.FindLatelyCatch(new Box2D(4, 4, 8, 8), new Point2D(8, 4));
+            CatchPt c = L.FindNearestCatch(new Box2D(4, 4, 8, 8), new Point2D(8, 4));
             Near(new Point2D(6, 6), c.Point);
-            Assert.Null(L.FindLatelyCatch(new Box2D(20, 20, 21, 21), new Point2D(20, 20)));
+            Assert.Null(L.FindNearestCatch(new Box2D(20, 20, 21, 21), new Point2D(20, 20)));
         }
 
         [Fact]

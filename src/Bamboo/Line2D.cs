@@ -42,7 +42,7 @@ namespace Bamboo
         /// <summary>
         /// 线段上离p最近的点
         /// </summary>
-        public Point2D RecentlyPt(Point2D p)
+        public Point2D NearestPt(Point2D p)
         {
             VECTOR2D v = Vector;
             double l2 = v.X * v.X + v.Y * v.Y;

@@ -194,7 +194,7 @@ namespace Cherry
                 return new CatchEndPoint(new Point2D(x1, y1, 0));
             return null;
         }
-        public override CatchPt FindLatelyCatch(Box2D e, Point2D p)
+        public override CatchPt FindNearestCatch(Box2D e, Point2D p)
         {
             Line2D L = new Line2D(Center, p);
             double v = L.Angle;
@@ -215,7 +215,7 @@ namespace Cherry
             double y = Center.Y + radius * Math.Sin(v);
             if (!e.Intersection(new Point2D(x, y, 0)))
                 return null;
-            return new CatchLatelyPoint(new Point2D(x, y, 0));
+            return new CatchNearestPoint(new Point2D(x, y, 0));
         }
         public override void GetPinch(List<Pinch> Pinchs)
         {

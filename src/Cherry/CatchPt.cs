@@ -36,9 +36,9 @@ namespace Cherry
     /// <summary>
     /// 最近点
     /// </summary>
-    public class CatchLatelyPoint : CatchPt
+    public class CatchNearestPoint : CatchPt
     {
-        public CatchLatelyPoint(Point2D pt) : base(pt, "LatelyPoint")
+        public CatchNearestPoint(Point2D pt) : base(pt, "NearestPoint")
         { }
     }
     /// <summary>

@@ -139,7 +139,7 @@ namespace Cherry
 			}
 			return null;
 		}
-		public override CatchPt FindLatelyCatch(Box2D e, Point2D p){
+		public override CatchPt FindNearestCatch(Box2D e, Point2D p){
 			// The snap point is where the line from the centre towards p meets the circumference.
 			Line2D l = new Line2D(Center, p);
 			double angle = l.Angle;
@@ -148,7 +148,7 @@ namespace Cherry
 			if(e.Intersection(new Point2D(x,y,0)) == false){
 				return null;
 			}
-			return new CatchLatelyPoint(new Point2D(x,y,0));
+			return new CatchNearestPoint(new Point2D(x,y,0));
 		}
 
 		public override void GetPinch(List<Pinch> Pinchs){
@@ -190,7 +190,7 @@ namespace Cherry
 			}
 		}//MovePinch
 
-		public override bool isAbove(Point2D Pt){
+		public override bool isInside(Point2D Pt){
 			// The value is compared against the squared radius.
 			return ((Pt & center) <= radius * radius); 
 		}

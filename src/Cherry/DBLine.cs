@@ -176,14 +176,14 @@ namespace Cherry
                 return new CatchMidpoint(MidPoint);
             return null;
         }
-        public override CatchPt FindLatelyCatch(Box2D e, Point2D p)
+        public override CatchPt FindNearestCatch(Box2D e, Point2D p)
         {
             // Gives the nearest point on the segment, only when the box touches the line.
             if (e.Intersection(this) == false)
                 return null;
             Line2D L = this;
-            Point2D Pt = L.RecentlyPt(p);
-            return new CatchLatelyPoint(Pt);
+            Point2D Pt = L.NearestPt(p);
+            return new CatchNearestPoint(Pt);
         }
         public override void FindInterCatch(Box2D e, List<Line2D> es)
         {

@@ -326,7 +326,7 @@ namespace Cherry
                 for (int j = i + 1; j < ls.Count; j++)
                     if (ls[i].Intersect(ls[j]) == 2 && box.Intersection(ls[i].IntersectPt(ls[j])))
                         return catchPt = new CatchPt(ls[i].IntersectPt(ls[j]), "Intersection");
-            catchPt = es.Select(e => e.FindLatelyCatch(box, p)).FirstOrDefault(c => c != null);
+            catchPt = es.Select(e => e.FindNearestCatch(box, p)).FirstOrDefault(c => c != null);
             return catchPt;
         }
         public Point2D FindMousePoint

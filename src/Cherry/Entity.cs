@@ -161,7 +161,7 @@ namespace Cherry
         {
             return null;
         }
-        public virtual CatchPt FindLatelyCatch(Box2D e, Point2D p)
+        public virtual CatchPt FindNearestCatch(Box2D e, Point2D p)
         {
             return null;
         }
@@ -220,7 +220,7 @@ namespace Cherry
         {
             return false;
         }
-        public virtual bool isAbove(Point2D Pt)
+        public virtual bool isInside(Point2D Pt)
         {
             return false;
         }

@@ -313,7 +313,7 @@ namespace Cherry
 			return null;
 		}
 
-		public override CatchPt FindLatelyCatch(Box2D e, Point2D p)
+		public override CatchPt FindNearestCatch(Box2D e, Point2D p)
 		{
 			int n = Count - 1;
 			if (isClosed) n++;
@@ -324,7 +324,7 @@ namespace Cherry
 
 				if (e.Intersection(L))
 				{
-					return new CatchLatelyPoint(L.RecentlyPt(p));
+					return new CatchNearestPoint(L.NearestPt(p));
 				}
 			}
 
@@ -369,7 +369,7 @@ namespace Cherry
 		/// Ray-cast test: counts crossings of a horizontal ray running right from Pt, and an odd
 		/// count means inside.
 		/// </summary>
-		public override bool isAbove(Point2D Pt)
+		public override bool isInside(Point2D Pt)
 		{
 			int n = 0;
 			for (int i = 0; i < Count; i++)

@@ -41,7 +41,7 @@ namespace Cherry
 
 		public static Point2D Mirror(Point2D pt, Line2D L)
 		{
-			Point2D P = L.RecentlyPt(pt);
+			Point2D P = L.NearestPt(pt);
 
 			// Reflects pt through its nearest point on L: P + (P - pt).
 			double px = P.X * 2 - pt.X;
