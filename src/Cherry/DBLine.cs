@@ -20,19 +20,19 @@ namespace Cherry
             startPoint = sp;
             endPoint = ep;
             // New lines default to white.
-            Color = new Color3ub(255, 255, 255);
+            Color = Color3ub.White;
         }
         public DBLine()
         {
             startPoint = new Point3D();
             endPoint = new Point3D();
-            Color = new Color3ub(255, 255, 255);
+            Color = Color3ub.White;
         }
         public DBLine(double x1,double y1,double x2,double y2)
         {
             startPoint = new Point3D(x1, y1, 0);
             endPoint = new Point3D(x2, y2, 0);
-            Color = new Color3ub(255, 255, 255);
+            Color = Color3ub.White;
         }
         public Point3D MidPoint
         {

@@ -85,8 +85,8 @@ namespace Cherry
             else
             {
                 Rectangular R = Doc.DrawEntity as Rectangular;
-                // The box selection is skipped while key 0xA1 is held down.
-                if (ZAN.isKeyDown(0xA1) == false)
+                // The box selection is skipped while the right Shift key is held down.
+                if (ZAN.isKeyDown((int)Keys.RShiftKey) == false)
                 {
                     Doc.BoxSelect(R.DBox(), R.isR);
                 }

@@ -18,7 +18,7 @@ namespace Cherry
 		public Polyline()
 		{
 			Coordinates = new List<Point2D>();
-			Color = new Color3ub(255, 255, 255);
+			Color = Color3ub.White;
 		}
 
 		/// <summary>
@@ -35,14 +35,14 @@ namespace Cherry
 
 				Coordinates.Add(new Point2D(px, py, 0));
 			}
-			Color = new Color3ub(255, 255, 255);
+			Color = Color3ub.White;
 		}
 
 		public Polyline(params Point2D[] ps)
 		{
 			Coordinates = new List<Point2D>();
 			Coordinates.AddRange(ps);
-			Color = new Color3ub(255, 255, 255);
+			Color = Color3ub.White;
 		}
 
 		public override Entity Copy()

@@ -17,7 +17,7 @@ namespace Cherry
 		{
 			startPoint = sp;
 			endPoint = ep;
-			Color = new Color3ub (255,255,255);
+			Color = Color3ub.White;
 		}
 
 		public Point2D StartPoint
