@@ -25,7 +25,7 @@ namespace Cherry.Tests
         public void RLibraryGeometry()
         {
             Near(5, RLibrary.Distance(new Point2D(0, 0), new Point2D(3, 4)));
-            Near(Math.PI / 2, RLibrary.ClipAngle(new Point2D(1, 0), new Point2D(0, 0), new Point2D(0, 1)));
+            Near(Math.PI / 2, RLibrary.IncludedAngle(new Point2D(1, 0), new Point2D(0, 0), new Point2D(0, 1)));
             Near(new Point2D(1, -3), RLibrary.Mirror(new Point2D(1, 3), new Line2D(-10, 0, 10, 0)));
             Near(new Point2D(2, 3), RLibrary.RoundPt(new Point2D(7, 3), new Point2D(2, 8), new Point2D(-3, 3)));
             Near(new Point2D(1, 3), RLibrary.RotationR(new Point2D(1, 1), new Point2D(3, 1), Math.PI / 2));

@@ -25,7 +25,7 @@ namespace Cherry
 			return Math.Sqrt((pt1.X - pt2.X) * (pt1.X - pt2.X) + (pt1.Y - pt2.Y) * (pt1.Y - pt2.Y));
 		}
 
-		public static double ClipAngle(Point2D pt1, Point2D pt2, Point2D pt3)
+		public static double IncludedAngle(Point2D pt1, Point2D pt2, Point2D pt3)
 		{
 			double x1 = pt1.X - pt2.X;
 			double y1 = pt1.Y - pt2.Y;
