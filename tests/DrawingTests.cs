@@ -332,11 +332,11 @@ namespace Cherry.Tests
         public void ZoomAboutTheCursor()
         {
             d.Move(100, 50);
-            System.Drawing.Point before = d.ModeFormPoint(new Point2D(100, 50));
+            System.Drawing.Point before = d.ModelToFormPoint(new Point2D(100, 50));
             d.Wheel(100, 50, 120);
             Assert.Equal(0.8, d.ZoomNum, 6);
-            Assert.Equal(before, d.ModeFormPoint(new Point2D(100, 50)));
-            Assert.Equal(new System.Drawing.Point(before.X + 25, before.Y), d.ModeFormPoint(new Point2D(120, 50)));
+            Assert.Equal(before, d.ModelToFormPoint(new Point2D(100, 50)));
+            Assert.Equal(new System.Drawing.Point(before.X + 25, before.Y), d.ModelToFormPoint(new Point2D(120, 50)));
             d.Wheel(100, 50, -120);
             Assert.Equal(1, d.ZoomNum, 6);
             TextBox t = d.CreateTextBox(new Box2D(100, 50, 200, 80), 30, "x", false);

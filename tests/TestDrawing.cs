@@ -15,7 +15,7 @@ namespace Cherry.Tests
         }
         MouseEventArgs Args(double x, double y, MouseButtons b = MouseButtons.None, int clicks = 1, int delta = 0)
         {
-            Point p = ModeFormPoint(new Point2D(x, y));
+            Point p = ModelToFormPoint(new Point2D(x, y));
             return new MouseEventArgs(b, clicks, p.X, p.Y, delta);
         }
         public void Move(double x, double y)
@@ -51,7 +51,7 @@ namespace Cherry.Tests
         /// </summary>
         public Entity At(double x, double y)
         {
-            Point p = ModeFormPoint(new Point2D(x, y));
+            Point p = ModelToFormPoint(new Point2D(x, y));
             Entity e = AloneSelect(p.X, p.Y, false, false);
             Selections = null;
             return e;

@@ -291,7 +291,7 @@ namespace Cherry
         /// <summary>
         /// 模型坐标转为控件像素坐标
         /// </summary>
-        public System.Drawing.Point ModeFormPoint(Point2D p)
+        public System.Drawing.Point ModelToFormPoint(Point2D p)
         {
             return new System.Drawing.Point((int)Math.Round((p.X - OriginX) / ZoomNum),
                 (int)Math.Round(ClientSize.Height - (p.Y - OriginY) / ZoomNum));
@@ -390,7 +390,7 @@ namespace Cherry
         /// </summary>
         public TextBox CreateTextBox(Box2D box, double H, string text, bool multiline)
         {
-            System.Drawing.Point p = ModeFormPoint(new Point2D(box.X1, box.Y2));
+            System.Drawing.Point p = ModelToFormPoint(new Point2D(box.X1, box.Y2));
             TextBox t = new TextBox()
             {
                 BorderStyle = BorderStyle.FixedSingle,

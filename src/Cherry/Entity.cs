@@ -205,7 +205,7 @@ namespace Cherry
                 Text = txt,
                 Height = (int)H,
                 Tag = 1,
-                Location = Document.ModeFormPoint(new Point2D(x, y, 0)),
+                Location = Document.ModelToFormPoint(new Point2D(x, y, 0)),
             };
         }
         protected TextBox ThisTextBox(Box2D box, double H, string txt,bool Multiline=false)
