@@ -327,7 +327,7 @@ namespace Cherry
             n = n1 & new VECTOR3D(0, 0, 1);
             VGL.glRotated(-ZhangLin.ToDu(a2), n.X, n.Y, n.Z);
             MessageBox.Show(n2.X.ToString() + "  " + n2.Y.ToString() + "  " + n2.Z.ToString());
-            Matrax3D.Rotate(-a2, n);
+            Matrix3D.Rotate(-a2, n);
             VGL.glPopMatrix();
         }
         /// <summary>

@@ -5,28 +5,28 @@ namespace OpenGLV
 {
 	public class GLCamera
 	{
-		Matrax3D matrax;
+		Matrix3D matrix;
 		
 		public GLCamera()
 		{
 			// Starts as the 4x4 identity, so a new camera applies no transform until moved or
 			// rotated.
-			matrax = new Matrax3D(new double[16] { 1, 0, 0, 0,
+			matrix = new Matrix3D(new double[16] { 1, 0, 0, 0,
 												 0, 1, 0, 0,
 												 0, 0, 1, 0,
 												 0, 0, 0, 1});
 		}
 
-		public Matrax3D Matrax
+		public Matrix3D Matrix
 		{
 			get 
 			{ 
-				return matrax;
+				return matrix;
 			}
 
 			set 
 			{ 
-				matrax = value;
+				matrix = value;
 			}
 		}
 
@@ -35,12 +35,12 @@ namespace OpenGLV
 			VGL.glMatrixMode(VGL.GL_MODELVIEW);
 			// Replaces the current modelview matrix instead of multiplying onto it, so any
 			// transform pushed earlier in the frame is discarded.
-			VGL.glLoadMatrixd((double[])matrax);
+			VGL.glLoadMatrixd((double[])matrix);
 		}
 
 		public void MoveView(double x, double y, double z)
 		{
-			matrax.Move(x, y, z);
+			matrix.Move(x, y, z);
 		}
 
 		/// <summary>
@@ -49,24 +49,24 @@ namespace OpenGLV
 		/// </summary>
 		public void MouseRotate(double x, double y)
 		{
-			VECTOR3D VX = matrax.VectorX;
-			VECTOR3D VY = matrax.VectorY;
+			VECTOR3D VX = matrix.VectorX;
+			VECTOR3D VY = matrix.VectorY;
 
 			// Horizontal mouse travel turns about the Y axis and vertical travel about X; each
 			// unit of movement scales to 0.1 before EvmeFen.ToHu, so 30 units gives 3.
-			matrax *= Bamboo.Matrax3D.Rotate(EvmeFen.ToHu(x*0.1), VY);
+			matrix *= Bamboo.Matrix3D.Rotate(EvmeFen.ToHu(x*0.1), VY);
 
-			matrax *= Bamboo.Matrax3D.Rotate(EvmeFen.ToHu(y*0.1), VX);
+			matrix *= Bamboo.Matrix3D.Rotate(EvmeFen.ToHu(y*0.1), VX);
 		}
 
 		public void RotateLookMatrixX(double angle)
 		{
-			matrax *= Bamboo.Matrax3D.RotateMatrixX(angle);
+			matrix *= Bamboo.Matrix3D.RotateMatrixX(angle);
 		}
 
 		public void RotateLookMatrixY(double angle)
 		{
-			matrax *= Bamboo.Matrax3D.RotateMatrixY(angle);
+			matrix *= Bamboo.Matrix3D.RotateMatrixY(angle);
 		}
 
 		/// <summary>
@@ -75,12 +75,12 @@ namespace OpenGLV
 		/// </summary>
 		public void RotateLookMatrixZ(double angle)
 		{
-			matrax *= Bamboo.Matrax3D.RotateMatrixZ(EvmeFen.ToHu(angle));
+			matrix *= Bamboo.Matrix3D.RotateMatrixZ(EvmeFen.ToHu(angle));
 		}
 
 		public double[] GetArray()
 		{
-			return (double[])matrax;
+			return (double[])matrix;
 		}
 
 		/// <summary>
@@ -90,44 +90,44 @@ namespace OpenGLV
 		public void WriteFile(Autumn.EFile f)
 		{
 			f.WriteByte(1);
-			f.WriteDouble(matrax.C0R0);
-			f.WriteDouble(matrax.C0R1);
-			f.WriteDouble(matrax.C0R2);
-			f.WriteDouble(matrax.C0R3);
-			f.WriteDouble(matrax.C1R0);
-			f.WriteDouble(matrax.C1R1);
-			f.WriteDouble(matrax.C1R2);
-			f.WriteDouble(matrax.C1R3);
-			f.WriteDouble(matrax.C2R0);
-			f.WriteDouble(matrax.C2R1);
-			f.WriteDouble(matrax.C2R2);
-			f.WriteDouble(matrax.C2R3);
-			f.WriteDouble(matrax.C3R0);
-			f.WriteDouble(matrax.C3R1);
-			f.WriteDouble(matrax.C3R2);
-			f.WriteDouble(matrax.C3R3);
+			f.WriteDouble(matrix.C0R0);
+			f.WriteDouble(matrix.C0R1);
+			f.WriteDouble(matrix.C0R2);
+			f.WriteDouble(matrix.C0R3);
+			f.WriteDouble(matrix.C1R0);
+			f.WriteDouble(matrix.C1R1);
+			f.WriteDouble(matrix.C1R2);
+			f.WriteDouble(matrix.C1R3);
+			f.WriteDouble(matrix.C2R0);
+			f.WriteDouble(matrix.C2R1);
+			f.WriteDouble(matrix.C2R2);
+			f.WriteDouble(matrix.C2R3);
+			f.WriteDouble(matrix.C3R0);
+			f.WriteDouble(matrix.C3R1);
+			f.WriteDouble(matrix.C3R2);
+			f.WriteDouble(matrix.C3R3);
 		}
 
 		public void ReadFile(Autumn.EFile f)
 		{
 			// The marker byte is read and discarded without being checked.
 			f.ReadByte();
-			matrax.C0R0 = f.ReadDouble();
-			matrax.C0R1 = f.ReadDouble();
-			matrax.C0R2 = f.ReadDouble();
-			matrax.C0R3 = f.ReadDouble();
-			matrax.C1R0 = f.ReadDouble();
-			matrax.C1R1 = f.ReadDouble();
-			matrax.C1R2 = f.ReadDouble();
-			matrax.C1R3 = f.ReadDouble();
-			matrax.C2R0 = f.ReadDouble();
-			matrax.C2R1 = f.ReadDouble();
-			matrax.C2R2 = f.ReadDouble();
-			matrax.C2R3 = f.ReadDouble();
-			matrax.C3R0 = f.ReadDouble();
-			matrax.C3R1 = f.ReadDouble();
-			matrax.C3R2 = f.ReadDouble();
-			matrax.C3R3 = f.ReadDouble();
+			matrix.C0R0 = f.ReadDouble();
+			matrix.C0R1 = f.ReadDouble();
+			matrix.C0R2 = f.ReadDouble();
+			matrix.C0R3 = f.ReadDouble();
+			matrix.C1R0 = f.ReadDouble();
+			matrix.C1R1 = f.ReadDouble();
+			matrix.C1R2 = f.ReadDouble();
+			matrix.C1R3 = f.ReadDouble();
+			matrix.C2R0 = f.ReadDouble();
+			matrix.C2R1 = f.ReadDouble();
+			matrix.C2R2 = f.ReadDouble();
+			matrix.C2R3 = f.ReadDouble();
+			matrix.C3R0 = f.ReadDouble();
+			matrix.C3R1 = f.ReadDouble();
+			matrix.C3R2 = f.ReadDouble();
+			matrix.C3R3 = f.ReadDouble();
 		}
 	}
 

@@ -5,14 +5,14 @@ namespace Bamboo
     /// <summary>
     /// 4×4 矩阵，按 OpenGL 的列优先次序存放：下标 c*4+r 为第 c 列第 r 行
     /// </summary>
-    public class Matrax3D
+    public class Matrix3D
     {
         double[] m = new double[16];
-        public Matrax3D(double[] v)
+        public Matrix3D(double[] v)
         {
             Array.Copy(v, m, 16);
         }
-        public static explicit operator double[](Matrax3D M)
+        public static explicit operator double[](Matrix3D M)
         {
             return (double[])M.m.Clone();
         }
@@ -48,37 +48,37 @@ namespace Bamboo
             for (int r = 0; r < 4; r++)
                 m[12 + r] += m[r] * x + m[4 + r] * y + m[8 + r] * z;
         }
-        public static Matrax3D operator *(Matrax3D a, Matrax3D b)
+        public static Matrix3D operator *(Matrix3D a, Matrix3D b)
         {
             double[] v = new double[16];
             for (int c = 0; c < 4; c++)
                 for (int r = 0; r < 4; r++)
                     for (int k = 0; k < 4; k++)
                         v[c * 4 + r] += a.m[k * 4 + r] * b.m[c * 4 + k];
-            return new Matrax3D(v);
+            return new Matrix3D(v);
         }
         /// <summary>
         /// 绕轴 n 旋转 A 弧度，同 glRotated
         /// </summary>
-        public static Matrax3D Rotate(double A, VECTOR3D n)
+        public static Matrix3D Rotate(double A, VECTOR3D n)
         {
             n = n.Normal;
             double c = Math.Cos(A), s = Math.Sin(A), t = 1 - c;
-            return new Matrax3D(new double[16] {
+            return new Matrix3D(new double[16] {
                 t * n.X * n.X + c, t * n.X * n.Y + s * n.Z, t * n.X * n.Z - s * n.Y, 0,
                 t * n.X * n.Y - s * n.Z, t * n.Y * n.Y + c, t * n.Y * n.Z + s * n.X, 0,
                 t * n.X * n.Z + s * n.Y, t * n.Y * n.Z - s * n.X, t * n.Z * n.Z + c, 0,
                 0, 0, 0, 1 });
         }
-        public static Matrax3D RotateMatrixX(double A)
+        public static Matrix3D RotateMatrixX(double A)
         {
             return Rotate(A, new VECTOR3D(1, 0, 0));
         }
-        public static Matrax3D RotateMatrixY(double A)
+        public static Matrix3D RotateMatrixY(double A)
         {
             return Rotate(A, new VECTOR3D(0, 1, 0));
         }
-        public static Matrax3D RotateMatrixZ(double A)
+        public static Matrix3D RotateMatrixZ(double A)
         {
             return Rotate(A, new VECTOR3D(0, 0, 1));
         }
