@@ -182,8 +182,7 @@ namespace Cherry
             if (e.Intersection(this) == false)
                 return null;
             Line2D L = this;
-            Point2D Pt = L.NearestPt(p);
-            return new CatchNearestPoint(Pt);
+            return new CatchNearestPoint(L.NearestPt(p));
         }
         public override void FindInterCatch(Box2D e, List<Line2D> es)
         {
